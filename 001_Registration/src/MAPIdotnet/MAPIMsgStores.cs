@@ -1,0 +1,9 @@
+namespace MAPIdotnet
+{
+    class MAPIMsgStores
+    {
+        public MAPIMsgStores()
+        {
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace Catalog.Model
+{
+    public class Theme : Content
+    {} 
+}
