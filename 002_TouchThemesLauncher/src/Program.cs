@@ -35,7 +35,7 @@ namespace Touch_Themes_Launcher
 
                 if (LoadSettings() && TestVersion())
                 {
-                    RegistryKey regKey3 = Registry.CurrentUser.CreateSubKey(@"\Software\JalnoVex\Catalog");
+                    RegistryKey regKey3 = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog");
                     regKey3.SetValue("update", DateTime.Now.Day);
                     regKey3.Close();
 
@@ -62,7 +62,7 @@ namespace Touch_Themes_Launcher
             {
                 MessageBox.Show("Error");
 
-                RegistryKey regKey3 = Registry.CurrentUser.CreateSubKey(@"\Software\JalnoVex\Catalog");
+                RegistryKey regKey3 = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog");
                 regKey3.SetValue("update", 1000);
                 regKey3.Close();
             }
@@ -210,7 +210,7 @@ namespace Touch_Themes_Launcher
         {
             try
             {
-                RegistryKey regKey = Registry.CurrentUser.CreateSubKey(@"\Software\JalnoVex\Catalog");
+                RegistryKey regKey = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog");
 
                 object val = regKey.GetValue("curent_version");
 

@@ -103,15 +103,15 @@ namespace Controls
         public static void SlideBackToStart()
         {
             bool isMainScreen = false;
-            // Example with ThemsStartPage false, types [ProgrammsForm, A, B] and directions [toA,
-            // toB]. Popping B leaves A on top, so toB is dropped. Popping A leaves ProgrammsForm,
+            // Example with ThemsStartPage false, types [ProgramsForm, A, B] and directions [toA,
+            // toB]. Popping B leaves A on top, so toB is dropped. Popping A leaves ProgramsForm,
             // so the loop ends and the slide uses the opposite of toA. If the start form is not on
             // the stack, the stack empties and Peek throws.
             while (!isMainScreen)
             {
                 typeStack.Pop();
                 if (Helpers.SettingManager.ThemsStartPage && typeStack.Peek() == FormType.ThemesForm) isMainScreen = true;
-                if (!Helpers.SettingManager.ThemsStartPage && typeStack.Peek() == FormType.ProgrammsForm) isMainScreen = true;
+                if (!Helpers.SettingManager.ThemsStartPage && typeStack.Peek() == FormType.ProgramsForm) isMainScreen = true;
                 if (!isMainScreen) directionStack.Pop();
             }
             DrivingCanvas tmpCanvas = FormFactory.CreateForm(typeStack.Peek());

@@ -15,7 +15,7 @@ namespace Helpers
         /// Opened once when the type is first touched; CreateSubKey makes the key if absent, so
         /// getters never see a null key.
         /// </summary>
-        static RegistryKey _rKey = Registry.CurrentUser.CreateSubKey(@"\Software\JalnoVex\Catalog");
+        static RegistryKey _rKey = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog");
         //выбранный моделе
         private static Catalog.Model.Content _selectedContent;
         public static Catalog.Model.Content SelectedContent

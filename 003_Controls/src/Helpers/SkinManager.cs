@@ -69,14 +69,14 @@ namespace Helpers
             _skinList.Clear();
             // CreateSubKey opens the key or creates it empty, so a missing catalog yields no skins
             // rather than a null key.
-            RegistryKey key = Registry.CurrentUser.CreateSubKey(@"\Software\JalnoVex\Catalog\Skin");
+            RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog\Skin");
             foreach (string name in key.GetValueNames())
             {
                 // Embedded NUL characters are stripped from both the name and the path.
                 _skinList.Add(name.Replace("\0", ""), ((string)key.GetValue(name)).Replace("\0", ""));
             }
             key.Close();
-            key = Registry.CurrentUser.CreateSubKey(@"\Software\JalnoVex\Catalog Skin");
+            key = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog Skin");
             foreach (string name in key.GetValueNames())
             {
                 // Entries under the first key win; this key only adds names not yet present.

@@ -1,9 +1,9 @@
 using System.Windows.Forms;
 using System.Drawing;
 using System.Resources;
-using Catalog.Helpers;
+using Helpers;
 
-namespace Catalog.Controls
+namespace Controls
 {
     public class PublicControls
     {

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
-using Catalog.Helpers;
+using Helpers;
 
-namespace Catalog.Controls
+namespace Controls
 {
     class WatingCursor : IControl, IDisposable
     {

@@ -1,9 +1,9 @@
 using System;
 using System.Windows.Forms;
-using Catalog.Controls;
+using Controls;
 using Catalog.Model;
 
-namespace Catalog.Helpers
+namespace Helpers
 {
     public class Version
     {

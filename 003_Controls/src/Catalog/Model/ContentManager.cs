@@ -444,19 +444,19 @@ namespace Catalog.Model
                 if (!IsPlainFileName(targetContent.Hash)) return null;
                 // Icons are stored as .gif and all other preview types as .jpg, in a folder named
                 // after the enum value.
-                preview = SystemManager.GetProgrammPath() + @"\" + type.ToString() + @"\" + targetContent.Hash.ToString() + (type == ContentIconType.Icon ? ".gif" : ".jpg");
-                if (!string.IsNullOrEmpty(storageCard)) previewStorage = storageCard + @"\Program Files\Touch Themes\" + type.ToString() + @"\" + targetContent.Hash.ToString() + (type == ContentIconType.Icon ? ".gif" : ".jpg");
+                preview = SystemManager.GetProgrammPath() + @"\" + type.ToString() + @"\" + targetContent.Hash.ToString() + (type == ContentIconType.icon ? ".gif" : ".jpg");
+                if (!string.IsNullOrEmpty(storageCard)) previewStorage = storageCard + @"\Program Files\Touch Themes\" + type.ToString() + @"\" + targetContent.Hash.ToString() + (type == ContentIconType.icon ? ".gif" : ".jpg");
                 //download the file from the server when it is not cached yet
                 if (!File.Exists(preview) && !File.Exists(previewStorage))
                 {
                     if (!string.IsNullOrEmpty(storageCard))
                     {
-                        WebProvider.DownloadFile(@"http://themes.example/downloads/" + type.ToString().ToLower() + @"/" + targetContent.Hash.ToString() + (type == ContentIconType.Icon ? ".gif" : ".jpg"), previewStorage);
+                        WebProvider.DownloadFile(@"http://themes.example/downloads/" + type.ToString().ToLower() + @"/" + targetContent.Hash.ToString() + (type == ContentIconType.icon ? ".gif" : ".jpg"), previewStorage);
                     }
                     // If the storage card is missing or its download failed, the preview is
                     // fetched into the program folder instead.
                     if (!File.Exists(previewStorage))
-                        WebProvider.DownloadFile(@"http://themes.example/downloads/" + type.ToString().ToLower() + @"/" + targetContent.Hash.ToString() + (type == ContentIconType.Icon ? ".gif" : ".jpg"), preview);
+                        WebProvider.DownloadFile(@"http://themes.example/downloads/" + type.ToString().ToLower() + @"/" + targetContent.Hash.ToString() + (type == ContentIconType.icon ? ".gif" : ".jpg"), preview);
                 }
                 if (File.Exists(preview))
                 {

@@ -2,8 +2,8 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using Catalog.Controls;
-using Catalog.Helpers;
+using Controls;
+using Helpers;
 using Catalog.Model;
 using System.Drawing.Imaging;
 using System.Resources;
@@ -144,7 +144,7 @@ namespace Catalog.View
                 }
                 else
                 {
-                    Program file = (Program)SettingManager.SelectedContent;
+                    Catalog.Model.Program file = (Catalog.Model.Program)SettingManager.SelectedContent;
                     string path = @"\My Documents\" + GetLocalFileName(file.Name) + ".cab";
                     string storage = SystemManager.GetStorageCard();
                     if (!string.IsNullOrEmpty(storage))

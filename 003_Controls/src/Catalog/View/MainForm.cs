@@ -1,7 +1,7 @@
 #region using directives
 using System.Windows.Forms;
-using Catalog.Controls;
-using Catalog.Helpers;
+using Controls;
+using Helpers;
 using Catalog.Model;
 #endregion
 

@@ -80,7 +80,7 @@ namespace Catalog.View
             workingThread.Abort();
             // The sender is the program of the pressed item; storing it lets the preview screen
             // read it from SettingManager.
-            H.SettingManager.SelectedContent = (Program)sender;
+            H.SettingManager.SelectedContent = (Catalog.Model.Program)sender;
             H.Loger.WriteToLog("SelectedProg = " + H.SettingManager.SelectedContent.Name + " (" + H.SettingManager.SelectedContent.Hash + ")");
             SlideController.SlideTo(Controls.FormType.ContentPreviewForm, Direction.Right);
         }
@@ -99,15 +99,15 @@ namespace Catalog.View
                 if (ContentManager.LoadPrograms())
                 {
                     List<String> classes = ContentManager.GetThemeGroops();
-                    List<Program> programs = ContentManager.GetProgramsGroop();
+                    List<Catalog.Model.Program> programs = ContentManager.GetProgramsGroop();
                     programsPrev.Name = "Programs";
                     // Programs are added before any preview is fetched, so the names show first
                     // and each icon replaces its waiting state as it loads.
-                    foreach (Program themeCount in programs)
+                    foreach (Catalog.Model.Program themeCount in programs)
                         programsPrev.Add(themeCount);
                     foreach (Controls.PreviewItem itm in programsPrev.Items)
                     {
-                        itm.PrevImg = ContentManager.GetContentPreview(((Program)itm.Tag), ContentIconType.icon, programsPrev.ImgWidth);
+                        itm.PrevImg = ContentManager.GetContentPreview(((Catalog.Model.Program)itm.Tag), ContentIconType.icon, programsPrev.ImgWidth);
                         itm.IsWait = false;
                     }
                     programsPrev.IsWait = false;

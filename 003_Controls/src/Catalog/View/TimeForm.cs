@@ -1,8 +1,8 @@
 #region using directives
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Catalog.Controls;
-using Catalog.Helpers;
+using Controls;
+using Helpers;
 using Catalog.Model;
 #endregion
 

@@ -1,0 +1,40 @@
+/*
+ * Stand-in for the phone SDK assembly Microsoft.WindowsCE.Forms: a window that receives messages,
+ * and the message that is posted to other windows.
+ */
+using System;
+
+namespace Microsoft.WindowsCE.Forms
+{
+    public struct Message
+    {
+        public IntPtr HWnd;
+        public int Msg;
+        public IntPtr WParam;
+        public IntPtr LParam;
+        public IntPtr Result;
+
+        public static Message Create(IntPtr hWnd, int msg, IntPtr wparam, IntPtr lparam)
+        {
+            Message m = new Message();
+            m.HWnd = hWnd;
+            m.Msg = msg;
+            m.WParam = wparam;
+            m.LParam = lparam;
+            return m;
+        }
+    }
+
+    public class MessageWindow : IDisposable
+    {
+        public IntPtr Hwnd { get { return IntPtr.Zero; } }
+
+        public static void PostMessage(ref Message m)
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

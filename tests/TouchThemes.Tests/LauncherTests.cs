@@ -1,0 +1,55 @@
+using System;
+using System.Reflection;
+using Microsoft.Win32;
+using Xunit;
+
+namespace TouchThemes.Tests
+{
+    // L2: the launcher's update decision over the registry values that Touch Themes writes.
+    public class LauncherTests
+    {
+        static readonly Type Launcher = typeof(Touch_Themes_Launcher.UpdateForm).Assembly.GetType("Touch_Themes_Launcher.Program");
+
+        static void WriteSiteVersion(string current, string onSite, int update)
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog"))
+            {
+                key.SetValue("curent_version", current);
+                key.SetValue("new_version", onSite);
+                key.SetValue("new_version_link", "http://themes.example/downloads/Touch Themes.exe");
+                key.SetValue("new_version_md5", "0123456789abcdef0123456789abcdef");
+                key.SetValue("new_version_size", 1234, RegistryValueKind.DWord);
+                key.SetValue("update", update, RegistryValueKind.DWord);
+            }
+        }
+
+        static bool Decide()
+        {
+            bool loaded = (bool)Launcher.GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            return loaded && (bool)Launcher.GetMethod("TestVersion").Invoke(null, null);
+        }
+
+        [Fact]
+        public void NewerSiteVersionAsksForTheUpdate()
+        {
+            WriteSiteVersion("1.1.3.2 Beta", "1.1.4.0 Beta", 0);
+            Assert.True(Decide());
+        }
+
+        [Fact]
+        public void OlderOrSameSiteVersionIsNotOffered()
+        {
+            WriteSiteVersion("1.1.3.2 Beta", "1.1.2.9", 0);
+            Assert.False(Decide());
+            WriteSiteVersion("1.1.3.2 Beta", "1.1.3.2 Beta", 0);
+            Assert.False(Decide());
+        }
+
+        [Fact]
+        public void NoQuestionTwiceOnTheSameDay()
+        {
+            WriteSiteVersion("1.1.3.2 Beta", "1.1.4.0 Beta", DateTime.Now.Day);
+            Assert.False(Decide());
+        }
+    }
+}
