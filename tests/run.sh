@@ -13,7 +13,8 @@ if grep -q "Build FAILED" "$log"; then
     exit 1
 fi
 export MONO_IOMAP=all LANG=en_GB.UTF-8 HOME="/My Documents"
-mkdir -p "$HOME"
+export MONO_PATH="$root/build/program" LD_LIBRARY_PATH="$root/build/program"
+bash stubs/phone-setup.sh
 xvfb-run -a -s "-screen 0 480x640x24" dotnet test TouchThemes.slnx --no-build "$@" 2>&1 | tee "$log"
 passed=$(grep -oE "Passed: +[0-9]+" "$log" | awk '{s+=$2} END {print s+0}')
 failed=$(grep -oE "Failed: +[0-9]+" "$log" | awk '{s+=$2} END {print s+0}')

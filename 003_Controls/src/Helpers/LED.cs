@@ -28,6 +28,7 @@ namespace Helpers
         /// settings layout. Only LedNum and OffOnBlink are ever set here; the timing fields stay
         /// zero.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
         private class NLED_SETTINGS_INFO
         {
             public uint LedNum = 0;
@@ -39,6 +40,7 @@ namespace Helpers
             public int MetaCycleOff = 0;
         }
 
+        [StructLayout(LayoutKind.Sequential)]
         private class NLED_COUNT_INFO
         {
             public int cLeds = 0;

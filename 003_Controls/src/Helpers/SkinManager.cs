@@ -135,14 +135,14 @@ namespace Helpers
                 case ScreenType.Square:
                     if (File.Exists(GetSkinPath() + @"\S" + path))
                     {
-                        Bitmap bmp = new Bitmap(GetSkinPath() + @"\S" + path);
+                        Bitmap bmp = new Bitmap(File.OpenRead(GetSkinPath() + @"\S" + path));
                         return bmp;
                     }
                     break;
                 case ScreenType.Wide:
                     if (File.Exists(GetSkinPath() + @"\W" + path))
                     {
-                        Bitmap bmp = new Bitmap(GetSkinPath() + @"\W" + path);
+                        Bitmap bmp = new Bitmap(File.OpenRead(GetSkinPath() + @"\W" + path));
                         return bmp;
                     }
                     break;
@@ -151,7 +151,7 @@ namespace Helpers
             }
             if (File.Exists(GetSkinPath() + path))
             {
-                Bitmap bmp = new Bitmap(GetSkinPath() + path);
+                Bitmap bmp = new Bitmap(File.OpenRead(GetSkinPath() + path));
                 return bmp;
             }
 

@@ -392,9 +392,9 @@ namespace Catalog.Model
             if (File.Exists(previewName))
             { 
                 if(width!=0)
-                    return SkinManager.ResizePicture(new Bitmap(previewName),width);
+                    return SkinManager.ResizePicture(new Bitmap(File.OpenRead(previewName)),width);
                 else
-                    return new Bitmap(previewName);
+                    return new Bitmap(File.OpenRead(previewName));
             }
             return null; 
         }
@@ -461,17 +461,17 @@ namespace Catalog.Model
                 if (File.Exists(preview))
                 {
                     if (width != 0)
-                        return SkinManager.ResizePicture(new Bitmap(preview), width);
+                        return SkinManager.ResizePicture(new Bitmap(File.OpenRead(preview)), width);
                     else
-                        return new Bitmap(preview);
+                        return new Bitmap(File.OpenRead(preview));
                 }
 
                 if (File.Exists(previewStorage))
                 {
                     if (width != 0)
-                        return SkinManager.ResizePicture(new Bitmap(previewStorage), width);
+                        return SkinManager.ResizePicture(new Bitmap(File.OpenRead(previewStorage)), width);
                     else
-                        return new Bitmap(previewStorage);
+                        return new Bitmap(File.OpenRead(previewStorage));
                 }
             }
             catch (Exception e)
