@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using Microsoft.Win32;
 using Xunit;
 
 namespace TouchThemes.Tests
@@ -10,17 +9,15 @@ namespace TouchThemes.Tests
     {
         static readonly Type Launcher = typeof(Touch_Themes_Launcher.UpdateForm).Assembly.GetType("Touch_Themes_Launcher.Program");
 
+        // Written as Touch Themes writes them at start-up (SettingManager).
         static void WriteSiteVersion(string current, string onSite, int update)
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog"))
-            {
-                key.SetValue("curent_version", current);
-                key.SetValue("new_version", onSite);
-                key.SetValue("new_version_link", "http://themes.example/downloads/Touch Themes.exe");
-                key.SetValue("new_version_md5", "0123456789abcdef0123456789abcdef");
-                key.SetValue("new_version_size", 1234, RegistryValueKind.DWord);
-                key.SetValue("update", update, RegistryValueKind.DWord);
-            }
+            Helpers.SettingManager.Version = current;
+            Helpers.SettingManager.VersionOnSite = onSite;
+            Helpers.SettingManager.LinkOnNewVersion = "http://themes.example/downloads/Touch Themes.exe";
+            Helpers.SettingManager.VersionOnSiteMD5 = "0123456789abcdef0123456789abcdef";
+            Helpers.SettingManager.VersionOnSiteSize = 1234;
+            Helpers.SettingManager.DateOfUpdate = update;
         }
 
         static bool Decide()
