@@ -45,6 +45,9 @@ namespace Catalog
 				// canvas on the picture box.
 				global::Controls.SlideController.AddCanvas(global::Controls.FormType.MainForm, global::Controls.Direction.Down);
 				global::Controls.SlideController.StartCanvas(global::Controls.FormType.ThemesForm, pictureBox);
+				// A newer version on the site opens the update screen over the themes.
+				if (Helpers.Version.TestVersion())
+					global::Controls.SlideController.SlideTo(global::Controls.FormType.UpdateForm, global::Controls.Direction.Right);
 			}
 			catch (Exception ex)
 			{

@@ -10,7 +10,7 @@ using System.Diagnostics;
 namespace Catalog.View
 {
     /// <summary>
-    /// Registration screen offering three purchase options through the external mActivor tool.
+    /// Registration screen offering three purchase options through the external galreLin tool.
     /// </summary>
     public class NagScreenForm : DrivingCanvas
     {
@@ -47,7 +47,7 @@ namespace Catalog.View
                 }
             }
             catch { }
-            // The number is the product id passed to mActivor.
+            // The number is the product id passed to galreLin.
             GoToPurchase(1173);
         }
 
@@ -82,13 +82,13 @@ namespace Catalog.View
             try
             {
                 Loger.WriteToLog("GoToPurchase");
-                if (File.Exists(SystemManager.GetProgrammPath() + @"\mActivor.exe"))
+                if (File.Exists(SystemManager.GetProgrammPath() + @"\galreLin.exe"))
                 {
                     // Each argument is quoted separately: product id, activation action and the
                     // device id.
                     string param = @"""product_id=" + id + @""" ""action=activation"" ""reg_param=" + SystemManager.DeviceID + @"""";
                     Process p = new Process();
-                    p.StartInfo = new ProcessStartInfo(SystemManager.GetProgrammPath() + @"\mActivor.exe", param);
+                    p.StartInfo = new ProcessStartInfo(SystemManager.GetProgrammPath() + @"\galreLin.exe", param);
                     p.Start();
                     // Blocks the UI thread until the activation tool exits.
                     p.WaitForExit();
