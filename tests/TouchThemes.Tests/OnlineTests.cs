@@ -107,7 +107,7 @@ namespace TouchThemes.Tests
                 app.Tap(Entries(app).First(c => c.GetType().Name == "ListButton" && (string)Prop(c, "Name") == "Abstract"));
                 Assert.True(WaitFor(() => PageSize(app) == 50 && Listed(app, "nextBtn")));
                 Assert.False(Listed(app, "prevBtn"));
-                Assert.Equal(50, Directory.GetFiles(icons).Count(f => web.Requests.Any(r => r.Contains(Path.GetFileName(f)))));
+                Assert.True(WaitFor(() => Directory.GetFiles(icons).Count(f => web.Requests.Any(r => r.Contains(Path.GetFileName(f)))) == 50));
 
                 app.Tap(app.Control("nextBtn"));
                 Assert.True(WaitFor(() => PageSize(app) == 5 && Listed(app, "prevBtn")));
