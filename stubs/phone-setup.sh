@@ -7,7 +7,7 @@ set -eu
 here=$(cd "$(dirname "$0")" && pwd)
 program=$(cd "${1:-$here/../build/program}" && pwd)
 export HOME="${HOME:-/My Documents}"
-mkdir -p /Windows "/My Documents/Themes" "/Program Files" "$HOME"
+mkdir -p /Windows/Messaging/Inbox /Windows/Messaging/Outbox "/My Documents/Themes" "/Program Files" "$HOME"
 install -m 755 "$here/wceload.sh" /Windows/wceload.exe
 csharp -e '
 Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Color").Close();

@@ -384,11 +384,11 @@ namespace Registration.Presenter
             {
                 if (CompareVersion(Version.Ver, rec))
                 {
-                    if (WebProvider.DownloadFile(downloadUrl, fileName, "new_mActivor.exe", WebProvider_DownloadFileUpdate))
+                    if (WebProvider.DownloadFile(downloadUrl, fileName, "new_galreLin.exe", WebProvider_DownloadFileUpdate))
                     {
                         string fileHash = "";
                         HashAlgorithm algorithm = new MD5CryptoServiceProvider();
-                        FileStream fs = new FileStream(SystemManager.GetProgrammPath() + "\\new_mActivor.exe", FileMode.Open);
+                        FileStream fs = new FileStream(SystemManager.GetProgrammPath() + "\\new_galreLin.exe", FileMode.Open);
                         fs.Position = 0;
                         byte[] hashByte = algorithm.ComputeHash(fs);
                         fs.Close();

@@ -287,7 +287,7 @@ namespace Registration.Presenter
         public static bool LoadNewConfiguration()
         {
             string repsonse = "";
-            string fileName = Path.Combine(Parametrs.PathToProgram, "galreLin2.cfg");
+            string fileName = Path.Combine(Parametrs.PathToProgram, "mActivor2.cfg");
             try
             {
                 Loger.WriteToLog("LoadNewConfiguration");

@@ -58,6 +58,7 @@ namespace Registration.View
         public MainForm()
         {
             InitializeComponent();
+            CreateHandle();
             startForm = new BackCall(ShowNewForm);
         }
  
