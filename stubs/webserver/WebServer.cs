@@ -285,7 +285,7 @@ namespace WebServer
 
         static void Respond(Stream s, string status, byte[] body)
         {
-            Write(s, "HTTP/1.1 " + status + "\r\nContent-Type: application/octet-stream\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+            Write(s, "HTTP/1.1 " + status + "\r\nContent-Type: application/octet-stream\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\nProxy-Connection: close\r\n\r\n");
             s.Write(body, 0, body.Length);
         }
     }

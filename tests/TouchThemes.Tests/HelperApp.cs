@@ -57,6 +57,9 @@ namespace TouchThemes.Tests
             SetStatic("Registration.Parametrs", "_errorBody", "");
             SetStatic("Registration.Parametrs", "_pathToProgram", PhoneApp.ProgramFolder);
             SetStatic("Registration.Parametrs", "_Autorestore", true);
+            SetStatic("Registration.Parametrs", "_DefaultParam", "");
+            SetStatic("Registration.Presenter.SmsProvider", "DoneProcess", null);
+            SetStatic("Registration.Presenter.SmsProvider", "ChangeState", null);
             MethodInfo entry = Type("Registration.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
             main = new Thread(() => Result = (int)entry.Invoke(null, new object[] { args }));
             main.SetApartmentState(ApartmentState.STA);

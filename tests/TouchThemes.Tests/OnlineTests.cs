@@ -254,6 +254,8 @@ namespace TouchThemes.Tests
         [Fact]
         public void T14_TheLogReachesTheServerAndAWaitingLogFollows()
         {
+            // A new session: what earlier tests logged in this process is not part of it.
+            typeof(Loger).GetField("data", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
             string dataLog = Path.Combine(SystemManager.GetProgrammPath(), "data.log");
             File.WriteAllText(dataLog, "offline session line\r\n<SESSION>");
             using (WebServices web = new WebServices())
