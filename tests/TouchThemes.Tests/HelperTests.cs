@@ -49,10 +49,9 @@ namespace TouchThemes.Tests
         {
             using (HelperApp app = new HelperApp())
             {
-                Form box = null;
-                Assert.True(PhoneApp.WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"))) != null));
+                Form box = PhoneApp.QuestionBox();
                 Assert.Contains("Parametrs is not specified", (string)box.Invoke(new Func<string>(() => string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text)) + box.Text + PhoneApp.Get(box, "msgbox_text"))));
-                box.Invoke(new Action(() => box.Controls.OfType<System.Windows.Forms.Button>().First().PerformClick()));
+                PhoneApp.Answer(box, "OK");
                 Assert.True(app.Ended());
                 Assert.Equal(0, app.Result);
             }

@@ -84,10 +84,9 @@ namespace TouchThemes.Tests
             {
                 Open(app, PhoneTheme(path), FormType.ContentPreviewForm);
                 app.TapLater(app.Control("btnDel"));
-                Form question = null;
-                Assert.True(WaitFor(() => (question = app.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox")))) != null));
+                Form question = QuestionBox();
                 Assert.True(File.Exists(path));
-                app.Ui(() => question.Controls.OfType<System.Windows.Forms.Button>().First(b => b.Text.Replace("&", "") == "Yes").PerformClick());
+                Answer(question, "Yes");
 
                 Assert.True(WaitFor(() => app.Screen is Catalog.View.ThemesForm && !File.Exists(path)));
                 object list = app.Control("systemThemes");
@@ -205,14 +204,8 @@ namespace TouchThemes.Tests
                 Assert.True(run.WaitForExit(60000));
 
             Assert.Contains("<value name=\"ReselerID\"\ntype=\"int\">10</value>", File.ReadAllText(MyDocuments + "/.mono/registry/CurrentUser/software/mactivor/values.xml"));
-            string started = null;
-            Assert.True(WaitFor(() => (started = Directory.GetDirectories("/proc").FirstOrDefault(d => Cmdline(d).Contains("Touch Themes.exe"))) != null));
-            System.Diagnostics.Process.GetProcessById(int.Parse(Path.GetFileName(started))).Kill();
-        }
-
-        static string Cmdline(string proc)
-        {
-            try { return File.ReadAllText(proc + "/cmdline"); } catch (Exception) { return ""; }
+            Assert.True(WaitFor(() => Processes("Touch Themes.exe").Count > 0));
+            Kill("Touch Themes.exe");
         }
     }
 }

@@ -309,22 +309,13 @@ namespace TouchThemes.Tests
         {
             Thread main = new Thread(() => launcher.GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
             main.Start();
-            Form question = null;
-            Assert.True(WaitFor(() => (question = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"))) != null));
-            question.Invoke(new Action(() => question.Controls.OfType<System.Windows.Forms.Button>().First(b => b.Text.Replace("&", "") == "Yes").PerformClick()));
+            Answer(QuestionBox(), "Yes");
             Assert.True(main.Join(60000));
             // On the phone the launcher runs alone; here it shares Mono's registry handles with
             // SettingManager, and closing its key closes SettingManager's: open it again.
             typeof(SettingManager).GetField("_rKey", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog"));
-            foreach (string proc in Directory.GetDirectories("/proc"))
-            {
-                string cmd = "";
-                try { cmd = File.ReadAllText(proc + "/cmdline"); } catch (Exception) { }
-                int pid;
-                if (cmd.Contains("Touch Themes.exe") && int.TryParse(Path.GetFileName(proc), out pid))
-                    try { System.Diagnostics.Process.GetProcessById(pid).Kill(); } catch (Exception) { }
-            }
+            Kill("Touch Themes.exe");
         }
     }
 }

@@ -89,6 +89,20 @@ namespace TouchThemes.Tests
             return condition();
         }
 
+        /// <summary>Waits for a question box of this process and returns it.</summary>
+        public static Form QuestionBox()
+        {
+            Form box = null;
+            Assert.True(WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"))) != null));
+            return box;
+        }
+
+        /// <summary>Presses the button of a question box that bears the answer.</summary>
+        public static void Answer(Form box, string answer)
+        {
+            box.Invoke(new Action(() => box.Controls.OfType<System.Windows.Forms.Button>().First(b => b.Text.Replace("&", "") == answer).PerformClick()));
+        }
+
         public static object Get(object o, string field)
         {
             return o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -146,6 +160,26 @@ namespace TouchThemes.Tests
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(ProgramFolder, program) + "\" " + args);
             psi.UseShellExecute = false;
             return Process.Start(psi);
+        }
+
+        /// <summary>The command lines of this machine's processes that hold the text, by process id.</summary>
+        public static System.Collections.Generic.Dictionary<int, string> Processes(string text)
+        {
+            System.Collections.Generic.Dictionary<int, string> found = new System.Collections.Generic.Dictionary<int, string>();
+            foreach (string proc in Directory.GetDirectories("/proc"))
+            {
+                int pid;
+                string cmd = "";
+                try { cmd = File.ReadAllText(proc + "/cmdline").Replace('\0', ' '); } catch (Exception) { }
+                if (cmd.Contains(text) && int.TryParse(Path.GetFileName(proc), out pid)) found[pid] = cmd;
+            }
+            return found;
+        }
+
+        public static void Kill(string text)
+        {
+            foreach (int pid in Processes(text).Keys)
+                try { Process.GetProcessById(pid).Kill(); } catch (Exception) { }
         }
 
         public static object TodaySkin

@@ -152,23 +152,9 @@ namespace TouchThemes.Tests
             }
         }
 
-        static string[] Copies()
-        {
-            return Directory.GetDirectories("/proc").Select(d => { try { return File.ReadAllText(d + "/cmdline").Replace('\0', ' '); } catch (Exception) { return ""; } })
-                .Where(c => c.Contains("galreLin.exe")).ToArray();
-        }
+        static string[] Copies() { return PhoneApp.Processes("galreLin.exe").Values.ToArray(); }
 
-        static void KillCopies()
-        {
-            foreach (string d in Directory.GetDirectories("/proc"))
-            {
-                string cmd = "";
-                try { cmd = File.ReadAllText(d + "/cmdline"); } catch (Exception) { }
-                int pid;
-                if (cmd.Contains(@"\Program Files\galreLin\galreLin.exe") && int.TryParse(Path.GetFileName(d), out pid))
-                    try { System.Diagnostics.Process.GetProcessById(pid).Kill(); } catch (Exception) { }
-            }
-        }
+        static void KillCopies() { PhoneApp.Kill(@"\Program Files\galreLin\galreLin.exe"); }
 
         [Fact]
         public void T6_APurchaseButtonRunsTheHelperAndAsksTheLicenceServerAgain()
