@@ -54,12 +54,9 @@ namespace Registration.View
             labelNotify.Text = notify;
             _repeat = repeat;
             pictureState.Image = Placeholder(img);
-            mainMenu1.MenuItems.Clear();
-            if (img != ImageType.WaitCursor)
-            {
-                menuAction.Text = repeat ? Model.l10n.GetString("back") : "Done";
-                mainMenu1.MenuItems.Add(menuAction);
-            }
+            // While waiting the menu offers nothing: its one item is empty and off.
+            menuAction.Enabled = img != ImageType.WaitCursor;
+            menuAction.Text = img == ImageType.WaitCursor ? "" : repeat ? Model.l10n.GetString("back") : "Done";
         }
 
         /// <summary>
@@ -110,6 +107,10 @@ namespace Registration.View
             this.labelName = new System.Windows.Forms.Label();
             this.panelBackground.SuspendLayout();
             this.SuspendLayout();
+            // 
+            // mainMenu1
+            // 
+            this.mainMenu1.MenuItems.Add(this.menuAction);
             // 
             // menuAction
             // 
