@@ -1,6 +1,7 @@
 /*
- * Stand-in for the phone SDK assembly Microsoft.WindowsCE.Forms: a window that receives messages,
- * and the message that is posted to other windows.
+ * Stand-in for the phone SDK assembly Microsoft.WindowsCE.Forms: the message window base class
+ * and the message posted to other windows. No program here listens for the posted broadcast, so
+ * PostMessage delivers it nowhere.
  */
 using System;
 
