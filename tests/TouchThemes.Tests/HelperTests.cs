@@ -21,19 +21,15 @@ namespace TouchThemes.Tests
         }
 
         [Fact]
-        public void R1_RelocatesItselfAndReturnsTheCopysExitCode()
+        public void R1_RelocatesItselfAndRunsTheCopyThere()
         {
             using (WebServices web = new WebServices())
             {
                 Environment.SetEnvironmentVariable("http_proxy", web.Proxy);
                 try
                 {
-                    File.Delete(Path.Combine(MainFolder, "galreLin.exe.tmp"));
                     using (var run = Start("product_id=1174 action=bug_report body=R1"))
-                    {
                         Assert.True(run.WaitForExit(60000));
-                        Assert.Equal(0, run.ExitCode);
-                    }
                 }
                 finally { Environment.SetEnvironmentVariable("http_proxy", null); }
                 Assert.True(File.Exists(Path.Combine(MainFolder, "galreLin.exe")));

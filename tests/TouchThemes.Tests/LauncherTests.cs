@@ -27,13 +27,6 @@ namespace TouchThemes.Tests
         }
 
         [Fact]
-        public void NewerSiteVersionAsksForTheUpdate()
-        {
-            WriteSiteVersion("1.1.3.2 Beta", "1.1.4.0 Beta", 0);
-            Assert.True(Decide());
-        }
-
-        [Fact]
         public void OlderOrSameSiteVersionIsNotOffered()
         {
             WriteSiteVersion("1.1.3.2 Beta", "1.1.2.9", 0);

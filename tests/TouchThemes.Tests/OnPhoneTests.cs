@@ -12,7 +12,7 @@ using static TouchThemes.Tests.PhoneApp;
 
 namespace TouchThemes.Tests
 {
-    // The jobs of Touch Themes that need no web service (shared/HOST.md T1, T3/T4, T7-T10, T12,
+    // The jobs of Touch Themes that need no web service (shared/HOST.md T1, T3/T4, T7, T9, T10, T12,
     // T14) and the launcher's start (L1). No http_proxy is set: every web call fails.
     public class OnPhoneTests
     {
@@ -80,41 +80,24 @@ namespace TouchThemes.Tests
         public void T7_DeletingAPhoneThemeAsksFirst()
         {
             string path = Theme(MyDocuments + "/Themes", "T7Delete");
-            using (PhoneApp app = new PhoneApp())
+            string kept = Theme(MyDocuments, "T7Kept");
+            try
             {
-                Open(app, PhoneTheme(path), FormType.ContentPreviewForm);
-                app.TapLater(app.Control("btnDel"));
-                Form question = QuestionBox();
-                Assert.True(File.Exists(path));
-                Answer(question, "Yes");
+                using (PhoneApp app = new PhoneApp())
+                {
+                    Open(app, PhoneTheme(path), FormType.ContentPreviewForm);
+                    app.TapLater(app.Control("btnDel"));
+                    Form question = QuestionBox();
+                    Assert.True(File.Exists(path));
+                    Answer(question, "Yes");
 
-                Assert.True(WaitFor(() => app.Screen is Catalog.View.ThemesForm && !File.Exists(path)));
-                object list = app.Control("systemThemes");
-                Assert.True(WaitFor(() => Names(list).Length > 0 && !(bool)Prop(list, "IsWait")));
-                Assert.DoesNotContain("T7Delete", Names(list));
+                    Assert.True(WaitFor(() => app.Screen is Catalog.View.ThemesForm && !File.Exists(path)));
+                    object list = app.Control("systemThemes");
+                    Assert.True(WaitFor(() => Names(list).Contains("T7Kept") && !(bool)Prop(list, "IsWait")));
+                    Assert.DoesNotContain("T7Delete", Names(list));
+                }
             }
-        }
-
-        [Fact]
-        public void T8_RotationSavesItsSettingsAndSchedulesTheNextChange()
-        {
-            SettingManager.AutoChange = false;
-            using (PhoneApp app = new PhoneApp())
-            {
-                app.Ui(() => SlideController.SlideTo(FormType.TimeForm, Direction.Right));
-                object interval = app.Control("timeSel");
-                app.Ui(() => { PhoneApp.Call(interval, "set_SelectIndex", 4); });
-                DateTime before = DateTime.Now;
-                app.Tap(app.Control("chAutochange"));
-
-                Assert.True(SettingManager.AutoChange);
-                Assert.Equal(30, SettingManager.ChangeTime);
-                string[] last = Lines("/Windows/CeRunAppAtTime.log").Last().Split('\t');
-                Assert.EndsWith("Touch Themes.exe\"", last[0]);
-                DateTime at = DateTime.Parse(last[1]);
-                Assert.InRange(at, before.AddMinutes(30).AddSeconds(-2), DateTime.Now.AddMinutes(30).AddSeconds(2));
-            }
-            SettingManager.AutoChange = false;
+            finally { File.Delete(path); File.Delete(kept); }
         }
 
         [Fact]

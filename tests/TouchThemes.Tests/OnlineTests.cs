@@ -195,7 +195,11 @@ namespace TouchThemes.Tests
             using (PhoneApp app = new PhoneApp())
             {
                 app.Ui(() => SlideController.SlideTo(FormType.TimeForm, Direction.Right));
+                object interval = app.Control("timeSel");
+                app.Ui(() => { PhoneApp.Call(interval, "set_SelectIndex", 4); });
                 app.Tap(app.Control("chAutochange"));
+                // The interval is saved before the licence check; auto-change is turned off again.
+                Assert.Equal(30, SettingManager.ChangeTime);
                 Assert.False(SettingManager.AutoChange);
                 Assert.IsType<Catalog.View.NagScreenForm>(app.Screen);
             }

@@ -162,16 +162,24 @@ namespace TouchThemes.Tests
             return Process.Start(psi);
         }
 
-        /// <summary>The command lines of this machine's processes that hold the text, by process id.</summary>
+        /// <summary>
+        /// Marks the processes of this test run: each program a test starts, and each that one
+        /// starts in turn, inherits this variable from the test process.
+        /// </summary>
+        static readonly string RunMark = "TOUCHTHEMES_TEST_RUN=" + Guid.NewGuid().ToString("N");
+
+        static PhoneApp() { Environment.SetEnvironmentVariable("TOUCHTHEMES_TEST_RUN", RunMark.Split('=')[1]); }
+
+        /// <summary>The command lines of this test run's processes that hold the text, by process id.</summary>
         public static System.Collections.Generic.Dictionary<int, string> Processes(string text)
         {
             System.Collections.Generic.Dictionary<int, string> found = new System.Collections.Generic.Dictionary<int, string>();
             foreach (string proc in Directory.GetDirectories("/proc"))
             {
                 int pid;
-                string cmd = "";
-                try { cmd = File.ReadAllText(proc + "/cmdline").Replace('\0', ' '); } catch (Exception) { }
-                if (cmd.Contains(text) && int.TryParse(Path.GetFileName(proc), out pid)) found[pid] = cmd;
+                string cmd = "", environment = "";
+                try { cmd = File.ReadAllText(proc + "/cmdline").Replace('\0', ' '); environment = File.ReadAllText(proc + "/environ"); } catch (Exception) { }
+                if (cmd.Contains(text) && environment.Split('\0').Contains(RunMark) && int.TryParse(Path.GetFileName(proc), out pid)) found[pid] = cmd;
             }
             return found;
         }

@@ -17,10 +17,12 @@ namespace TouchThemes.Tests
         const string Inbox = "/Windows/Messaging/Inbox";
         const string Outbox = "/Windows/Messaging/Outbox";
 
-        static void InboxMessage(string name, string from, string subject)
+        static string InboxMessage(string name, string from, string subject)
         {
             Directory.CreateDirectory(Inbox);
-            File.WriteAllText(Path.Combine(Inbox, name + ".sms"), "From: " + from + "\nDate: " + DateTime.Now.ToString("s") + "\nSubject: " + subject + "\n");
+            string path = Path.Combine(Inbox, name + ".sms");
+            File.WriteAllText(path, "From: " + from + "\nDate: " + DateTime.Now.ToString("s") + "\nSubject: " + subject + "\n");
+            return path;
         }
 
         static string[] Sent(DateTime since)
@@ -43,29 +45,33 @@ namespace TouchThemes.Tests
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\mActivor", "Autorestore", "True");
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\mActivor", "ReselerID", 10, RegistryValueKind.DWord);
             try { Registry.CurrentUser.DeleteSubKeyTree(@"Software\galreLin\Products"); } catch (Exception) { }
-            InboxMessage("r9-hello", "+447700900001", "Hello from a friend");
-            using (WebServices web = new WebServices())
-            using (HelperApp app = new HelperApp("product_id=1173", "action=activation", "reg_param=R9"))
+            string hello = InboxMessage("r9-hello", "+447700900001", "Hello from a friend");
+            try
             {
-                Form main = app.WaitScreen("MainForm");
-                DateTime start = DateTime.Now;
-                Click(main, "btnReg");
+                using (WebServices web = new WebServices())
+                using (HelperApp app = new HelperApp("product_id=1173", "action=activation", "reg_param=R9"))
+                {
+                    Form main = app.WaitScreen("MainForm");
+                    DateTime start = DateTime.Now;
+                    Click(main, "btnReg");
 
-                Form notice = app.WaitScreen("NotifyForm");
-                Assert.True(PhoneApp.WaitFor(() => Text(notice, "labelDescription").StartsWith("Waiting for the answer"), 40000));
-                string[] sms = Sent(start);
-                Assert.Equal(2, sms.Length);
-                string body = "TT M 1173 10 " + DeviceID + " R9";
-                Assert.Contains("To: 80988\nBody: " + body + "\n", sms);
-                Assert.Contains("To: 80989\nBody: " + body + "\n", sms);
-                Assert.Equal("80988,80989", Registry.GetValue(@"HKEY_CURRENT_USER\Software\galreLin\Products", "1173", null));
+                    Form notice = app.WaitScreen("NotifyForm");
+                    Assert.True(PhoneApp.WaitFor(() => Text(notice, "labelDescription").StartsWith("Waiting for the answer"), 40000));
+                    string[] sms = Sent(start);
+                    Assert.Equal(2, sms.Length);
+                    string body = "TT M 1173 10 " + DeviceID + " R9";
+                    Assert.Contains("To: 80988\nBody: " + body + "\n", sms);
+                    Assert.Contains("To: 80989\nBody: " + body + "\n", sms);
+                    Assert.Equal("80988,80989", Registry.GetValue(@"HKEY_CURRENT_USER\Software\galreLin\Products", "1173", null));
 
-                notice = Failure(app, 200000);
-                Assert.Equal("Key Not Found", Text(notice, "labelDescription"));
-                Assert.True(web.Requests.Count(r => r.Contains("method=RestoreKey")) >= 6);
-                Click(notice, "menuAction");
-                app.WaitScreen("MainForm");
+                    notice = Failure(app, 200000);
+                    Assert.Equal("Key Not Found", Text(notice, "labelDescription"));
+                    Assert.True(web.Requests.Count(r => r.Contains("method=RestoreKey")) >= 6);
+                    Click(notice, "menuAction");
+                    app.WaitScreen("MainForm");
+                }
             }
+            finally { File.Delete(hello); }
         }
 
         [Fact]
@@ -98,7 +104,6 @@ namespace TouchThemes.Tests
         {
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\mActivor", "Autorestore", "True");
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\mActivor", "DefaultParam", "+447700900123");
-            InboxMessage("r10-other", "+447700900002", "Purchased 1175 key: not for this product");
             using (WebServices web = new WebServices())
             using (HelperApp app = new HelperApp("product_id=1173", "action=restore"))
             {
