@@ -3,8 +3,8 @@
  * P/Invoke. GetSystemMetrics reports the phone's 480x640 screen, GetDeviceUniqueID gives stable
  * bytes of this machine, GetDiskFreeSpaceEx asks statvfs, CeRunAppAtTime records the program and
  * the time in \Windows\CeRunAppAtTime.log (one line each), RegisterWindowMessage gives the same
- * nonzero id for the same name. The power, idle-timer, LED, window, message and blend calls
- * succeed and do nothing. Strings arrive as UTF-8 (the declarations use the default charset).
+ * nonzero id for the same name, NLedGetDeviceInfo counts two LEDs. The power, idle-timer, LED,
+ * window, message and blend calls succeed and do nothing. Strings arrive as UTF-8 (the declarations use the default charset).
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -94,7 +94,8 @@ uint32_t RegisterWindowMessage(const char *name)
 int PowerPolicyNotify(int message, int data) { return 1; }
 uint32_t SetSystemPowerState(const void *state, uint32_t flags, uint32_t options) { return 0; }
 void SystemIdleTimerReset(void) { }
-int NLedGetDeviceInfo(uint32_t id, void *info) { return 1; }
+/* NLED_COUNT_INFO (id 0): a phone with a notification LED and a vibrator has two. */
+int NLedGetDeviceInfo(uint32_t id, void *info) { if (id == 0 && info) *(int32_t *)info = 2; return 1; }
 int NLedSetDevice(uint32_t id, void *info) { return 1; }
 int ShowWindow(void *hwnd, int cmd) { return 1; }
 intptr_t SendMessage(void *hwnd, uint32_t msg, intptr_t wparam, intptr_t lparam) { return 0; }

@@ -58,6 +58,10 @@ namespace TouchThemes.Tests
             string path = Theme(MyDocuments, "T4Apply");
             using (RegistryKey color = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Color"))
                 color.SetValue("old", 1);
+            // A theme's own set-up program, which the phone runs with the theme before installing it.
+            string cusTSK = Path.Combine(SystemManager.GetProgrammPath(), "cusTSK.exe");
+            File.WriteAllText(cusTSK, "#!/bin/sh\necho \"$1\" > \"$0.log\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x \"" + cusTSK + "\"").WaitForExit();
             try
             {
                 using (PhoneApp app = new PhoneApp())
@@ -66,6 +70,7 @@ namespace TouchThemes.Tests
                     Assert.Contains("T4Apply", (string)Prop(app.Control("info"), "Text"));
                     app.Tap(app.Control("btnAplay"));
 
+                    Assert.Equal(path, File.ReadAllText(cusTSK + ".log").Trim());
                     Assert.EndsWith(path, Lines("/Windows/wceload.log").Last());
                     Assert.Equal(path, TodaySkin);
                     Assert.Empty(Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Color").GetValueNames());
@@ -73,7 +78,7 @@ namespace TouchThemes.Tests
                     Assert.IsType<Catalog.View.ThemesForm>(app.Screen);
                 }
             }
-            finally { File.Delete(path); }
+            finally { File.Delete(path); File.Delete(cusTSK); File.Delete(cusTSK + ".log"); }
         }
 
         [Fact]
@@ -117,6 +122,9 @@ namespace TouchThemes.Tests
                 Assert.DoesNotContain("T9Current", applied);
                 Assert.Contains(".tsk", applied);
                 Assert.True(Lines("/Windows/CeRunAppAtTime.log").Length > armed);
+                // The run reads back the theme it applied (its log waits in data.log).
+                string finish = Lines(Path.Combine(ProgramFolder, "data.log")).Last(l => l.Contains("FinishTheme = "));
+                Assert.EndsWith(finish.Substring(finish.IndexOf("FinishTheme = ") + "FinishTheme = ".Length), applied);
             }
             finally { File.Delete(current); foreach (string p in others) File.Delete(p); }
         }

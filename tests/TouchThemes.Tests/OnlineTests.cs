@@ -144,6 +144,31 @@ namespace TouchThemes.Tests
         }
 
         [Fact]
+        public void T3_ACataloguePreviewShowsBesideThePhonesThemes()
+        {
+            FreshCatalogues();
+            foreach (string cache in new[] { "preview", "Preview" })
+                if (Directory.Exists(Path.Combine(SystemManager.GetProgrammPath(), cache))) Directory.Delete(Path.Combine(SystemManager.GetProgrammPath(), cache), true);
+            string phone = Theme(MyDocuments, "T3Phone");
+            try
+            {
+                using (WebServices web = new WebServices())
+                using (PhoneApp app = new PhoneApp())
+                {
+                    ListPreview list = (ListPreview)app.Control("systemThemes");
+                    Assert.True(WaitFor(() => list.Items.Any(i => i.Name == "T3Phone") && list.Items.All(i => !i.IsWait)));
+                    Open(app, Catalogued("Blue Sky"));
+                    object picture = app.Control("imgPreview");
+                    Assert.True(WaitFor(() => !(bool)Prop(picture, "IsWait")));
+                    Assert.NotNull(Prop(picture, "PreviewImage"));
+                    Assert.Contains("Blue Sky", (string)Prop(app.Control("info"), "Text"));
+                    Assert.NotNull(app.Control("btnAplay"));
+                }
+            }
+            finally { File.Delete(phone); }
+        }
+
+        [Fact]
         public void T5_AFreeThemeIsDownloadedCheckedAndApplied()
         {
             FreshCatalogues();

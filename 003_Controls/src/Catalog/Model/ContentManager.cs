@@ -73,7 +73,7 @@ namespace Catalog.Model
             try
             {
                 p = new Process();
-                p.StartInfo = new ProcessStartInfo(@"""" + SystemManager.GetProgrammPath() + @"\cusTSK.exe""", @"""" + myPath + @"""");
+                p.StartInfo = new ProcessStartInfo(SystemManager.GetProgrammPath() + @"\cusTSK.exe", @"""" + myPath + @"""");
                 p.Start();
                 while (time < 30000 && !p.HasExited)
                 {
@@ -169,7 +169,7 @@ namespace Catalog.Model
         {
             // Returns the Skin path written by AplayTheme. It throws if the Today key is missing
             // and returns null if Skin is unset.
-            return (string)Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Today\").GetValue("Skin");
+            return (string)Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Today").GetValue("Skin");
         }
 
         public static bool ThemesIsLoaded
@@ -430,13 +430,13 @@ namespace Catalog.Model
                     if (string.IsNullOrEmpty(targetContent.Hash)) targetContent.Hash = SystemManager.CalculateHash(targetContent.Path);
                     if (!string.IsNullOrEmpty(storageCard))
                     {
-                        prevTemp = storageCard + @"\Program Files\Touch Themes\Preview\" + targetContent.Hash + ".jpg";
+                        prevTemp = storageCard + @"\Program Files\Touch Themes\preview\" + targetContent.Hash + ".jpg";
                         Image preview2 = GetPreviewFromFile(targetContent, width, prevTemp);
                         if (preview2 != null)
                             return preview2;
                     }
 
-                    preview = SystemManager.GetProgrammPath() + @"\Preview\" + targetContent.Hash + ".jpg";
+                    preview = SystemManager.GetProgrammPath() + @"\preview\" + targetContent.Hash + ".jpg";
                     return GetPreviewFromFile(targetContent, width, preview);
                 }
 
