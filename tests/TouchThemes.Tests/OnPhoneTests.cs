@@ -56,6 +56,7 @@ namespace TouchThemes.Tests
         public void T4_ApplyingAPhoneThemeInstallsItAndShowsTheDoneMessage()
         {
             string path = Theme(MyDocuments, "T4Apply");
+            SettingManager.ThemsStartPage = false; // left by a Programs visit before this start
             using (RegistryKey color = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Color"))
                 color.SetValue("old", 1);
             // A theme's own set-up program, which the phone runs with the theme before installing it.

@@ -109,6 +109,18 @@ namespace TouchThemes.Tests
                 Assert.False(Listed(app, "prevBtn"));
                 Assert.True(WaitFor(() => Directory.GetFiles(icons).Count(f => web.Requests.Any(r => r.Contains(Path.GetFileName(f)))) == 50));
 
+                // A drag moves the list; the pointer moving on without a press leaves it there.
+                object scroll = app.Control("menu");
+                int dragged = app.Ui(() =>
+                {
+                    Call(scroll, "MouseDown", null, new MouseEventArgs(MouseButtons.Left, 1, 100, 300, 0));
+                    Call(scroll, "MouseMove", null, new MouseEventArgs(MouseButtons.Left, 0, 100, 100, 0));
+                    Call(scroll, "MouseUp", null, new MouseEventArgs(MouseButtons.Left, 1, 100, 100, 0));
+                    Call(scroll, "MouseMove", null, new MouseEventArgs(MouseButtons.None, 0, 100, 300, 0));
+                    return (int)Get(scroll, "_dislocation");
+                });
+                Assert.Equal(-200, dragged);
+
                 app.Tap(app.Control("nextBtn"));
                 Assert.True(WaitFor(() => PageSize(app) == 5 && Listed(app, "prevBtn")));
                 Assert.False(Listed(app, "nextBtn"));
@@ -236,10 +248,12 @@ namespace TouchThemes.Tests
             FreshCatalogues();
             string saved = MyDocuments + "/Notes Pro.cab";
             File.Delete(saved);
+            SettingManager.ThemsStartPage = true; // as a new phone has it
             using (WebServices web = new WebServices())
             using (PhoneApp app = new PhoneApp())
             {
-                app.Ui(() => SlideController.SlideTo(FormType.ProgramsForm, Direction.Down));
+                app.Tap(PublicControls.BtnBack);
+                app.Tap(app.Control("btnPrograms"));
                 ListPreview list = (ListPreview)app.Control("programsPrev");
                 Assert.True(WaitFor(() => list.Items.Count == 2 && list.Items.All(i => !i.IsWait)));
                 Assert.Equal(new[] { "Notes Pro", "Pocket Clock" }, list.Items.Select(i => i.Name).ToArray());
@@ -250,6 +264,8 @@ namespace TouchThemes.Tests
                 app.Tap(app.Control("btnAplay"));
                 Assert.Equal(notes.Hash, SystemManager.CalculateHash(saved));
                 Assert.Equal("programError", WaitHeader);
+                app.Tap(Get(PublicControls.WaitForm, "btnDone"));
+                Assert.True(WaitFor(() => app.Screen is Catalog.View.ProgramsForm));
             }
             File.Delete(saved);
         }

@@ -179,12 +179,16 @@ namespace TouchThemes.Tests
                         SettingManager.SelectedContent = new Catalog.Model.Theme { Name = "Green Forest", Hash = "0", IsFree = false };
                         SlideController.SlideTo(FormType.NagScreenForm, Direction.Right);
                     });
+                    // Mono captures the pointer for the pressed button's picture until its handler returns.
+                    Control pressed = (Control)PhoneApp.Get(app.Control("btnPurchaseMounth"), "_canvasForDraw");
+                    app.Ui(() => { pressed.Capture = true; });
                     app.TapLater(app.Control("btnPurchaseMounth"));
                     string copy = null;
                     Assert.True(PhoneApp.WaitFor(() => (copy = Copies().FirstOrDefault(c => c.Contains(@"\Program Files\galreLin\galreLin.exe"))) != null, 30000));
                     Assert.Contains("product_id=1173", copy);
                     Assert.Contains("action=activation", copy);
                     Assert.Contains("reg_param=" + SystemManager.DeviceID, copy);
+                    Assert.False(pressed.Capture);
                     Assert.True(PhoneApp.WaitFor(() => File.ReadAllText(Path.Combine(folder, "mActivor2.cfg")).Contains("Id=\"1173\""), 30000));
                     int asked = web.Requests.Count(r => r.Contains("method=IsUserRegistered"));
 

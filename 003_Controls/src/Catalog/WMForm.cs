@@ -44,6 +44,7 @@ namespace Catalog
 				// MainForm is registered first, and only then is ThemesForm started as the visible
 				// canvas on the picture box.
 				global::Controls.SlideController.AddCanvas(global::Controls.FormType.MainForm, global::Controls.Direction.Down);
+				Helpers.SettingManager.ThemsStartPage = true;
 				global::Controls.SlideController.StartCanvas(global::Controls.FormType.ThemesForm, pictureBox);
 				// A newer version on the site opens the update screen over the themes.
 				if (Helpers.Version.TestVersion())

@@ -338,6 +338,7 @@ namespace Controls {
         /// <param name="sender">Основной канвас</param>
         /// <param name="e">Аргументы события</param>
         public void MouseMove(object sender, MouseEventArgs e) {
+            if (!_isPushed) return;
             // A list no taller than the view does not scroll, but the offset is still clamped
             // below.
             if (totalSize() > _location.Height) {

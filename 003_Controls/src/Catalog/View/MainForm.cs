@@ -38,10 +38,12 @@ namespace Catalog.View
 
         void GoToPrograms(object sender)
         {
+            SettingManager.ThemsStartPage = false;
             SlideController.SlideTo(FormType.ProgramsForm, Direction.Down);
         }
         void GoToThemes(object sender)
         {
+            SettingManager.ThemsStartPage = true;
             SlideController.SlideTo(FormType.ThemesForm, Direction.Down);
         }
         void GoToAbout(object sender)

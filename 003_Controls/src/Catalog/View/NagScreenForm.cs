@@ -90,7 +90,9 @@ namespace Catalog.View
                     Process p = new Process();
                     p.StartInfo = new ProcessStartInfo(SystemManager.GetProgrammPath() + @"\galreLin.exe", param);
                     p.Start();
-                    // Blocks the UI thread until the activation tool exits.
+                    // The pressed button's pointer capture is released first, so the activation
+                    // tool takes the clicks; then the UI thread is blocked until the tool exits.
+                    foreach (Control c in Canvas.Parent.Controls) c.Capture = false;
                     p.WaitForExit();
                     if (SettingManager.SelectedContent == null)
                     {
