@@ -28,7 +28,6 @@ namespace cemapi
 
     public interface IPropValue
     {
-        PropTags Tag { get; }
         string AsString { get; }
         byte[] AsBinary { get; }
         DateTime AsDateTime { get; }
@@ -78,8 +77,7 @@ namespace cemapi
     class PropValue : IPropValue
     {
         readonly object value;
-        public PropValue(PropTags tag, object value) { Tag = tag; this.value = value; }
-        public PropTags Tag { get; private set; }
+        public PropValue(object value) { this.value = value; }
         public string AsString { get { return value as string ?? Convert.ToString(value, CultureInfo.InvariantCulture); } }
         public byte[] AsBinary { get { return value as byte[] ?? new byte[0]; } }
         public DateTime AsDateTime { get { return value is DateTime ? (DateTime)value : DateTime.MinValue; } }
@@ -96,8 +94,8 @@ namespace cemapi
         {
             return tags.Select(t =>
             {
-                if (t == PropTags.PR_ENTRYID) return new PropValue(t, Encoding.UTF8.GetBytes(path));
-                return (IPropValue)new PropValue(t, Get(t));
+                if (t == PropTags.PR_ENTRYID) return new PropValue(Encoding.UTF8.GetBytes(path));
+                return (IPropValue)new PropValue(Get(t));
             }).ToArray();
         }
     }

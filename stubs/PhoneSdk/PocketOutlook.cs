@@ -15,11 +15,9 @@ namespace Microsoft.WindowsMobile.PocketOutlook
 
         public Recipient(string name, string address)
         {
-            Name = name;
             Address = address;
         }
 
-        public string Name { get; private set; }
         public string Address { get; private set; }
     }
 

@@ -13,7 +13,6 @@ namespace Microsoft.WindowsCE.Forms
         public int Msg;
         public IntPtr WParam;
         public IntPtr LParam;
-        public IntPtr Result;
 
         public static Message Create(IntPtr hWnd, int msg, IntPtr wparam, IntPtr lparam)
         {
@@ -26,15 +25,9 @@ namespace Microsoft.WindowsCE.Forms
         }
     }
 
-    public class MessageWindow : IDisposable
+    public class MessageWindow
     {
-        public IntPtr Hwnd { get { return IntPtr.Zero; } }
-
         public static void PostMessage(ref Message m)
-        {
-        }
-
-        public void Dispose()
         {
         }
     }

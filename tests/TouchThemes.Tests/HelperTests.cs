@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -94,6 +95,28 @@ namespace TouchThemes.Tests
                     Assert.True(PhoneApp.WaitFor(() => Text(notice, "labelShortName") == "This product is locked. Please contact support."));
                 }
             }
+        }
+
+        [Fact]
+        public void R5_R7_UnderARussianRegionTheScreensAreInRussian()
+        {
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("ru-RU");
+            try
+            {
+                using (WebServices web = new WebServices())
+                using (HelperApp app = new HelperApp("product_id=1173", "action=activation", "reg_param=ru"))
+                {
+                    Form main = Confirmation(app);
+                    Assert.Equal("Russia", Text(main, "linkLabelCountry"));
+                    Assert.Equal("Активировать!", Text(main, "btnReg"));
+                    Click(main, "menuTerms");
+                    Form terms = app.WaitScreen("TermsForm");
+                    Assert.Contains("Стоимость SMS списывает ваш оператор связи.", Text(terms, "textTerms"));
+                    Click(terms, "menuBack");
+                    Confirmation(app);
+                }
+            }
+            finally { CultureInfo.DefaultThreadCurrentCulture = null; }
         }
 
         [Fact]

@@ -18,7 +18,8 @@ namespace MAPIdotnet
         }
 
         /// <summary>
-        /// Reads the chosen properties in one call; the others are read when first asked for.
+        /// Reads each chosen property with a GetProps call of its own (the sender's address and
+        /// name together); the others are read when first asked for.
         /// </summary>
         public void PopulateProperties(EMessageProperties properties)
         {

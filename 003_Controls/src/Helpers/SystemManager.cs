@@ -148,7 +148,7 @@ namespace Helpers
         /// </summary>
         public static void SetStandartAlarm(DateTime wakeuptime)
         {
-            RegistryKey key = Registry.LocalMachine.CreateSubKey("Software\\Microsoft\\Clock\\0");
+            RegistryKey key = Registry.LocalMachine.CreateSubKey("\\Software\\Microsoft\\Clock\\0");
             
             DateTime now = DateTime.Now;
             if ((now.Ticks < wakeuptime.Ticks) && (wakeuptime.Year != DateTime.MaxValue .Year))

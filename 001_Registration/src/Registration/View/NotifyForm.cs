@@ -163,14 +163,14 @@ namespace Registration.View
             this.labelShortName.Font = new System.Drawing.Font("Tahoma", 10F, System.Drawing.FontStyle.Bold);
             this.labelShortName.Location = new System.Drawing.Point(3, 86);
             this.labelShortName.Name = "labelShortName";
-            this.labelShortName.Size = new System.Drawing.Size(218, 20);
+            this.labelShortName.Size = new System.Drawing.Size(218, 34);
             this.labelShortName.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
             // labelDescription
             // 
-            this.labelDescription.Location = new System.Drawing.Point(3, 110);
+            this.labelDescription.Location = new System.Drawing.Point(3, 122);
             this.labelDescription.Name = "labelDescription";
-            this.labelDescription.Size = new System.Drawing.Size(218, 60);
+            this.labelDescription.Size = new System.Drawing.Size(218, 52);
             this.labelDescription.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
             // labelNotify
