@@ -166,9 +166,9 @@ namespace TouchThemes.Tests
         /// Marks the processes of this test run: each program a test starts, and each that one
         /// starts in turn, inherits this variable from the test process.
         /// </summary>
-        static readonly string RunMark = "TOUCHTHEMES_TEST_RUN=" + Guid.NewGuid().ToString("N");
+        static readonly string RunId = Guid.NewGuid().ToString("N");
 
-        static PhoneApp() { Environment.SetEnvironmentVariable("TOUCHTHEMES_TEST_RUN", RunMark.Split('=')[1]); }
+        static PhoneApp() { Environment.SetEnvironmentVariable("TOUCHTHEMES_TEST_RUN", RunId); }
 
         /// <summary>The command lines of this test run's processes that hold the text, by process id.</summary>
         public static System.Collections.Generic.Dictionary<int, string> Processes(string text)
@@ -179,7 +179,7 @@ namespace TouchThemes.Tests
                 int pid;
                 string cmd = "", environment = "";
                 try { cmd = File.ReadAllText(proc + "/cmdline").Replace('\0', ' '); environment = File.ReadAllText(proc + "/environ"); } catch (Exception) { }
-                if (cmd.Contains(text) && environment.Split('\0').Contains(RunMark) && int.TryParse(Path.GetFileName(proc), out pid)) found[pid] = cmd;
+                if (cmd.Contains(text) && environment.Split('\0').Contains("TOUCHTHEMES_TEST_RUN=" + RunId) && int.TryParse(Path.GetFileName(proc), out pid)) found[pid] = cmd;
             }
             return found;
         }
