@@ -41,7 +41,7 @@ namespace MAPIdotnet
 
         public static bool operator ==(MAPIContact a, MAPIContact b)
         {
-            if ((object)a == null) return false;
+            if ((object)a == null) return (object)b == null;
             return a.Equals(b as IMAPIContact);
         }
 

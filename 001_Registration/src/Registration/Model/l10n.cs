@@ -39,7 +39,6 @@ namespace Registration.Model
                 string s = str[i];
                 s = s.Replace("\\r", "\r");
                 s = s.Replace("\\n", "\n");
-                s = s.Replace("\\t", "\t");
                 s = s.Replace("\\\"", "\"");
 
                 if (!string.IsNullOrEmpty(s))
@@ -55,7 +54,7 @@ namespace Registration.Model
                     }
                     else
                     {
-                        cons.Add(s.Split('\t')[0], s.Split('\t')[1]);
+                        cons.Add(s.Split('\t')[0], s.Split('\t')[1].Replace("\\t", "\t"));
                     }
                 }
             }

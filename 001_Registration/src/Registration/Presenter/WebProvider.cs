@@ -184,7 +184,7 @@ namespace Registration.Presenter
             {
                 //запрашиваем ключ для восстановления
                 string param = "method={0}&productId={1}&deviceId={2}&phoneNumber={3}&ownerName={4}";
-                string repsonseStr = SendPost(string.Format(param, "RestoreKey", Parametrs.ProductID, SystemManager.DeviceID, Uri.EscapeDataString(RestoreParam), Uri.EscapeDataString(Parametrs.RegistrationParam)));
+                string repsonseStr = SendPost(string.Format(param, "RestoreKey", Parametrs.ProductID, SystemManager.DeviceID, Uri.EscapeDataString(RestoreParam ?? ""), Uri.EscapeDataString(Parametrs.RegistrationParam)));
 
                 //если ответ содержит ошибку то передаем ее через error и возвращаем пустую строку
                 if (repsonseStr.ToLower().IndexOf("err:") != -1 || repsonseStr.ToLower().IndexOf("error") != -1 || repsonseStr.ToLower().IndexOf("exception") != -1)

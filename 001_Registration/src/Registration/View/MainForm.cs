@@ -271,7 +271,7 @@ namespace Registration.View
             // and feedback screens) are closed and disposed when left. The main form, the reused
             // notify form and the form captured as ApplicationForm are only hidden, so they can be
             // shown again.
-            if (currentForm != null && currentForm != appForm && currentForm != this)
+            if (currentForm != null && currentForm != appForm && currentForm != this && currentForm != _notifyForm)
             {
                 currentForm.Close();
                 currentForm.Dispose();
