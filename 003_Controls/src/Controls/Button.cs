@@ -143,11 +143,11 @@ namespace Controls
 				_isChanged = false;
                 // The shared background is drawn shifted by the button's own position so the
                 // canvas shows the slice of background that lies behind it.
-                Graphics.FromImage(_canvasForDraw.Image).DrawImage(_background, -Location.X + _backDislocation.X, -Location.Y + _backDislocation.Y);
-				AlphaAPI.DrawImageTransparent(Graphics.FromImage(_canvasForDraw.Image), _isPushed ? _btnDown : _btn);
+                Graphics g = Graphics.FromImage(_canvasForDraw.Image);
+                g.DrawImage(_background, -Location.X + _backDislocation.X, -Location.Y + _backDislocation.Y);
+				AlphaAPI.DrawImageTransparent(g, _isPushed ? _btnDown : _btn);
 				if (!String.IsNullOrEmpty(_text) && _Font != null)
 				{
-					Graphics g = Graphics.FromImage(_canvasForDraw.Image);
 					string text = l10n.GetString(_text);
 					SizeF size = g.MeasureString(text, _Font);
 					float x = (Location.Width - size.Width) / 2f;
@@ -158,6 +158,7 @@ namespace Controls
 					}
 					g.DrawString(text, _Font, _Brush, x, (Location.Height - size.Height) / 2f);
 				}
+				g.Dispose();
 				// Marks the canvas for Update, which only repaints after an actual redraw.
 				_isUpdated = true;
 				return true;

@@ -98,6 +98,7 @@ namespace Controls
 
                 AlphaAPI.DrawFullAlpha(g, new Rectangle(x + (width * 3), 0, width, height), SkinManager.GetClockNumberPath(minute / 10));
                 AlphaAPI.DrawFullAlpha(g, new Rectangle(x + (width * 4), 0, width, height), SkinManager.GetClockNumberPath(minute % 10));
+                g.Dispose();
                 return true;
 
             }

@@ -171,7 +171,7 @@ namespace Controls
                 // background's rows from 560 down are drawn.
                 g.DrawImage(_background, -_location.X, -_location.Y);
 
-                AlphaAPI.DrawImageTransparent(Graphics.FromImage(_canvasForDraw.Image), _head);
+                AlphaAPI.DrawImageTransparent(g, _head);
                 
                 
                 // The text is centred horizontally. With a 480-pixel header and 120-pixel text it
@@ -194,10 +194,11 @@ namespace Controls
                 _minute = DateTime.Now.Minute;
                 // Pads to two digits, so 9:05 becomes "09 : 05".
                 String Time = (_hour < 10 ? "0" : "") + _hour + " : " + (_minute < 10 ? "0" : "") + _minute;
-                SizeF TimeSize = Graphics.FromImage(_background).MeasureString(Time, _ClockFont);
+                SizeF TimeSize = g.MeasureString(Time, _ClockFont);
                 
                 g.DrawString(Time, _ClockFont, _ClockBrush,
                      _clockLocation.X, _clockLocation.Y);
+                g.Dispose();
                 
 
                 _isChanged = false;

@@ -114,34 +114,36 @@ namespace Controls
             if (_isChanged)
             {
                 _isChanged = false;
+                Graphics g = Graphics.FromImage(_canvasForDraw.Image);
 
                 if (_backgroundType != PictureType.None)
                 {
-                    Graphics.FromImage(_canvasForDraw.Image).DrawImage(_background,
+                    g.DrawImage(_background,
                     _backDislocation.X - _location.X, _backDislocation.Y - _location.Y);
                 }
                 else
                 {
-                    Graphics.FromImage(_canvasForDraw.Image).Clear(_backColor);
+                    g.Clear(_backColor);
                 }
 
                 if (_imageType != PictureType.None)
                 {
-                    Graphics.FromImage(_canvasForDraw.Image).DrawImage(_image, 0, 0);
+                    g.DrawImage(_image, 0, 0);
                 }
 
-                SizeF img_size = Graphics.FromImage(_canvasForDraw.Image).MeasureString(_text, _Font);
+                SizeF img_size = g.MeasureString(_text, _Font);
 
                 int _xOff = (_location.Width - (int)img_size.Width) / 2;
                 int _yOff = (_location.Height - (int)img_size.Height) / 2;
                 
                 if (SettingManager.TextShadow)
                 {
-                    Graphics.FromImage(_canvasForDraw.Image).DrawString(_text, _Font, _ShadowBrush,
+                    g.DrawString(_text, _Font, _ShadowBrush,
                         _xOff + ScreenManager.Size(2), _yOff + ScreenManager.Size(2));
                 }
 
-                Graphics.FromImage(_canvasForDraw.Image).DrawString(_text, _Font, _Brush, _xOff, _yOff);
+                g.DrawString(_text, _Font, _Brush, _xOff, _yOff);
+                g.Dispose();
 
                 _isUpdated = true;
                 return true;

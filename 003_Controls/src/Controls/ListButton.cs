@@ -301,12 +301,14 @@ namespace Controls {
             // Button height follows the skin's centre image, whatever height was set before.
             _location.Height = _back.Height;
 
-            SizeF sizef = System.Drawing.Graphics.FromImage(_back).MeasureString("Test", (Font)_NameFont);
+            Graphics g = System.Drawing.Graphics.FromImage(_back);
+            SizeF sizef = g.MeasureString("Test", (Font)_NameFont);
             // Vertical offset that centres one line of the name font; for example (60 - 20) / 2 =
             // 20 pixels from the top.
             _name_dy = (_location.Height - (int)sizef.Height) / 2;
 
-            sizef = System.Drawing.Graphics.FromImage(_back).MeasureString("Test", (Font)_ValueFont);
+            sizef = g.MeasureString("Test", (Font)_ValueFont);
+            g.Dispose();
             _value_dy = (_location.Height - (int)sizef.Height) / 2;
 
             // Both button images are set here; Draw requires both before it draws the button

@@ -118,6 +118,8 @@ namespace Controls
 
                 ay += (int)sz.Height;
             }
+            g.Dispose();
+            bmp.Dispose();
 
             // The block is at least as tall as the picture, so the next component in the scroll
             // list does not overlap it.

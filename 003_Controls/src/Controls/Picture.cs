@@ -136,11 +136,13 @@ namespace Controls
             if (_isChanged)
             {
                 //рисование картинки
-                Graphics.FromImage(_canvasForDraw.Image).DrawImage(_background, -_location.X, -_location.Y);
+                Graphics g = Graphics.FromImage(_canvasForDraw.Image);
+                g.DrawImage(_background, -_location.X, -_location.Y);
                 // The background is drawn first, shifted by the control's position, so the bitmap
                 // holds the part of the screen background under the control. The picture is then
                 // drawn over it with transparency.
-                AlphaAPI.DrawImageTransparent(Graphics.FromImage(_canvasForDraw.Image), _img);
+                AlphaAPI.DrawImageTransparent(g, _img);
+                g.Dispose();
                 //контрол обновился
                 _isChanged = false;
                 // Draw only prepares the bitmap; this flag tells Update that there is something

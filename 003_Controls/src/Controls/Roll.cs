@@ -293,6 +293,7 @@ namespace Controls
                     lineDrawHeight = Y_Start + Heigh - startDrawPos;
                 }
             }
+            g.Dispose();
         }
 
         private void CalculatePosition()
@@ -437,7 +438,7 @@ namespace Controls
                     _canvasForDraw.Image = null;
                 }
                 _canvasForDraw.Image = new Bitmap(Location.Width, Location.Height);
-                _bmp = new Bitmap(Location.Width, LinesWidth);
+                _bmp = new Bitmap(Location.Width, Math.Max(LinesWidth, 1));
             }
             GC.Collect();
             // Reapplies the stored value now that the digit height is known, so the position

@@ -209,6 +209,7 @@ namespace Controls {
         public void Remove(IScrollComponent componentToRemove) {
             lock (_items) {
                 if (_items.Remove(componentToRemove)) {
+                    size = 0;
                     // After a removal the items below move up to close the gap.
                     int y = 0;
                     foreach (IScrollComponent component in _items) {
@@ -450,12 +451,14 @@ namespace Controls {
                         // taller than the view. The thumb height is Height²/total, for example
                         // 300*300/600 = 150.
                         if (_isPushed && totalSize() > _location.Height) {
-                            Graphics.FromImage(_canvasForDraw.Image)
-                                .FillRectangle(new SolidBrush(SkinManager.ScrollBackColor), _location.Width - ScreenManager.Size(18), 0, ScreenManager.Size(12), _location.Height);
-                            Graphics.FromImage(_canvasForDraw.Image)
-                                .FillRectangle(new SolidBrush(SkinManager.ScrollColor), _location.Width - ScreenManager.Size(18), _location.Height * startPosition() / totalSize(), ScreenManager.Size(12), _location.Height * _location.Height / totalSize());
-                            Graphics.FromImage(_canvasForDraw.Image)
-                                .DrawRectangle(new Pen(SkinManager.ScrollBorderColor), _location.Width - ScreenManager.Size(18), 0, ScreenManager.Size(12), _location.Height - 1);
+                            using (Graphics g = Graphics.FromImage(_canvasForDraw.Image))
+                            using (SolidBrush back = new SolidBrush(SkinManager.ScrollBackColor))
+                            using (SolidBrush bar = new SolidBrush(SkinManager.ScrollColor))
+                            using (Pen border = new Pen(SkinManager.ScrollBorderColor)) {
+                                g.FillRectangle(back, _location.Width - ScreenManager.Size(18), 0, ScreenManager.Size(12), _location.Height);
+                                g.FillRectangle(bar, _location.Width - ScreenManager.Size(18), _location.Height * startPosition() / totalSize(), ScreenManager.Size(12), _location.Height * _location.Height / totalSize());
+                                g.DrawRectangle(border, _location.Width - ScreenManager.Size(18), 0, ScreenManager.Size(12), _location.Height - 1);
+                            }
                         }
                     }
                     _isUpdated = true;
@@ -512,7 +515,8 @@ namespace Controls {
         private void DrawBackground() {
             // The background is shifted by the list's own position, so the part drawn on the
             // canvas matches what lies behind it on the form.
-            Graphics.FromImage(_canvasForDraw.Image).DrawImage(_background, -_location.X, -_location.Y);
+            using (Graphics g = Graphics.FromImage(_canvasForDraw.Image))
+                g.DrawImage(_background, -_location.X, -_location.Y);
         }
 
         /// <summary>

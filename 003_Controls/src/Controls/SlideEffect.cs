@@ -43,6 +43,7 @@ namespace Controls
 			int pos0 = 0;
 			// Position is derived from elapsed time rather than frame count, so slow frames skip
 			// ahead instead of stretching the duration.
+			Graphics g = Graphics.FromImage(_pict.Image);
 			while (SystemManager.GetTickCount() - t0 < t)
 			{
 				switch (direction)
@@ -51,29 +52,29 @@ namespace Controls
 						Pos = (int)((SystemManager.GetTickCount() - t0) * bmp1.Width / t);
 						// bmp1 is also the target image, so it is drawn over itself shifted by the
 						// step since the last frame, not by the total offset.
-						Graphics.FromImage(_pict.Image).DrawImage(bmp1, Pos - pos0, 0);
-						Graphics.FromImage(_pict.Image).DrawImage(bmp2, Pos - bmp2.Width, 0);
+						g.DrawImage(bmp1, Pos - pos0, 0);
+						g.DrawImage(bmp2, Pos - bmp2.Width, 0);
 						pos0 = Pos;
 						break;
 
 					case Direction.Right:
 						Pos = (int)((SystemManager.GetTickCount() - t0) * bmp1.Width / t);
-						Graphics.FromImage(_pict.Image).DrawImage(bmp1, -Pos - pos0, 0);
-						Graphics.FromImage(_pict.Image).DrawImage(bmp2, -Pos + bmp2.Width, 0);
+						g.DrawImage(bmp1, -Pos - pos0, 0);
+						g.DrawImage(bmp2, -Pos + bmp2.Width, 0);
 						pos0 = -Pos;
 						break;
 
 					case Direction.Up:
 						Pos = (int)((SystemManager.GetTickCount() - t0) * bmp1.Height / t);
-						Graphics.FromImage(_pict.Image).DrawImage(bmp1, 0, Pos - pos0);
-						Graphics.FromImage(_pict.Image).DrawImage(bmp2, 0, Pos - bmp2.Height);
+						g.DrawImage(bmp1, 0, Pos - pos0);
+						g.DrawImage(bmp2, 0, Pos - bmp2.Height);
 						pos0 = Pos;
 						break;
 
 					case Direction.Down:
 						Pos = (int)((SystemManager.GetTickCount() - t0) * bmp1.Height / t);
-						Graphics.FromImage(_pict.Image).DrawImage(bmp1, 0, -Pos - pos0);
-						Graphics.FromImage(_pict.Image).DrawImage(bmp2, 0, -Pos + bmp2.Height);
+						g.DrawImage(bmp1, 0, -Pos - pos0);
+						g.DrawImage(bmp2, 0, -Pos + bmp2.Height);
 						pos0 = -Pos;
 						break;
 				}
@@ -81,10 +82,11 @@ namespace Controls
 			}
 			// The loop can end short of the full offset; drawing bmp2 at origin guarantees the
 			// final frame is exact.
-			Graphics.FromImage(_pict.Image).DrawImage(bmp2, 0, 0);
+			g.DrawImage(bmp2, 0, 0);
 			UpdatePict();
 			canvas2.Show();
 			canvas2.Start();
+			g.Dispose();
 			bmp1.Dispose();
 			bmp2.Dispose();
 			GC.Collect();

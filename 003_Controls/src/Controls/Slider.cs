@@ -192,14 +192,16 @@ namespace Controls
 			}
 			if (_isChanged)
 			{
-				Graphics.FromImage(_canvasForDraw.Image).DrawImage(_background, 0, 0);
+				Graphics g = Graphics.FromImage(_canvasForDraw.Image);
+				g.DrawImage(_background, 0, 0);
 				if (!String.IsNullOrEmpty(_text))
 				{
 					Brush brush = new SolidBrush(Color.FromArgb(_color, _color, _color));
-					Graphics.FromImage(_canvasForDraw.Image).DrawString(l10n.GetString(_text), SkinManager.Parametrs[ControlsType.Slider].Font, brush, _textPoint.X, _textPoint.Y);
+					g.DrawString(l10n.GetString(_text), SkinManager.Parametrs[ControlsType.Slider].Font, brush, _textPoint.X, _textPoint.Y);
 					brush.Dispose();
 				}
-				AlphaAPI.DrawImageTransparent(Graphics.FromImage(_canvasForDraw.Image), _arrow, new Point(_dislocation + _arrowPole.X, _arrowPole.Y));
+				AlphaAPI.DrawImageTransparent(g, _arrow, new Point(_dislocation + _arrowPole.X, _arrowPole.Y));
+				g.Dispose();
 				
 				_isChanged = false;
 				return true;

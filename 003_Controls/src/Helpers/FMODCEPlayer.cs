@@ -9,7 +9,7 @@ namespace Helpers {
     /// </summary>
     internal class FMODCEPlayer {
         [DllImport("fmodce.dll")]
-        public static extern string FSOUND_GetDriverName(int id);
+        public static extern IntPtr FSOUND_GetDriverName(int id);
         [DllImport("fmodce.dll")]
         public static extern bool FSOUND_SetMixer(int mixer);
         [DllImport("fmodce.dll")]
@@ -81,7 +81,7 @@ namespace Helpers {
         /// so its address stays fixed while native code reads it.
         /// </summary>
         public static IntPtr FMOD_getStream(string filename) {
-            byte[] byteArray = Encoding.Default.GetBytes(filename.ToLower());
+            byte[] byteArray = Encoding.Default.GetBytes(filename.ToLower() + "\0");
             // The handle is not freed, so the buffer stays pinned and valid after return; each
             // call keeps one more pinned array.
             var filenamePtr = GCHandle.Alloc(byteArray, GCHandleType.Pinned);
@@ -97,7 +97,7 @@ namespace Helpers {
         /// returning, so the pointer it returns is not pinned once the method ends.
         /// </summary>
         public static IntPtr FMOD_getStream_old(string filename) {
-            byte[] byteArray = Encoding.Default.GetBytes(filename);
+            byte[] byteArray = Encoding.Default.GetBytes(filename + "\0");
             var filenamePtr = GCHandle.Alloc(byteArray, GCHandleType.Pinned);
             var fullName = (Environment.Version.Major == 1) ? new IntPtr(filenamePtr.AddrOfPinnedObject().ToInt32() + 4) : filenamePtr.AddrOfPinnedObject();
             if (filenamePtr.IsAllocated)

@@ -80,7 +80,7 @@ namespace Helpers
             foreach (string name in key.GetValueNames())
             {
                 // Entries under the first key win; this key only adds names not yet present.
-                if (!_skinList.ContainsKey(name))
+                if (!_skinList.ContainsKey(name.Replace("\0", "")))
                 {
                     _skinList.Add(name.Replace("\0", ""), ((string)key.GetValue(name)).Replace("\0", ""));
                 }

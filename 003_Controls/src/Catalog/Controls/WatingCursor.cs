@@ -81,9 +81,11 @@ namespace Controls
             if (_isChanged)
             {
                 _isChanged = false;
-                Graphics.FromImage(_canvasForDraw.Image).DrawImage(_background, -_location.X, -_location.Y);
+                Graphics g = Graphics.FromImage(_canvasForDraw.Image);
+                g.DrawImage(_background, -_location.X, -_location.Y);
 
-                AlphaAPI.DrawImageTransparent(Graphics.FromImage(_canvasForDraw.Image), _bmp[sector]);
+                AlphaAPI.DrawImageTransparent(g, _bmp[sector]);
+                g.Dispose();
                 _isUpdated = true;
                 return true;
             }

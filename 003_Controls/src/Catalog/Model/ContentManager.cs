@@ -430,7 +430,7 @@ namespace Catalog.Model
                     if (string.IsNullOrEmpty(targetContent.Hash)) targetContent.Hash = SystemManager.CalculateHash(targetContent.Path);
                     if (!string.IsNullOrEmpty(storageCard))
                     {
-                        prevTemp = storageCard + @"\Program Files\Touch Themes\preview\" + targetContent.Hash + ".jpg";
+                        previewStorage = prevTemp = storageCard + @"\Program Files\Touch Themes\preview\" + targetContent.Hash + ".jpg";
                         Image preview2 = GetPreviewFromFile(targetContent, width, prevTemp);
                         if (preview2 != null)
                             return preview2;

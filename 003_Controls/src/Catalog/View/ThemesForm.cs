@@ -158,6 +158,7 @@ namespace Catalog.View
         void onSelectTheme(Object sender)
         {
             workingThread.Abort();
+            workingThread.Join();
             SettingManager.SelectedContent = (Theme)sender;
             // Themes found on the device are applied through UpdateTheme before the preview screen
             // opens; catalogue themes go straight to the preview.
