@@ -146,6 +146,8 @@ namespace Controls
             Bitmap img = new Bitmap(Location.Width, Location.Height);
             Graphics imgGr = Graphics.FromImage(img);
             imgGr.DrawImage(_background, _location.X, _location.Y);
+            imgGr.Dispose();
+            if (_canvasForDraw.Image != null) _canvasForDraw.Image.Dispose();
             _canvasForDraw.Image = img;
         }
 

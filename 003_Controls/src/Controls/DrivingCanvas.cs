@@ -252,7 +252,8 @@ namespace Controls
                     obj.RedrawAll();
                     Image img = obj.GetImage();
                     if (img != null)
-                        Graphics.FromImage(res).DrawImage(img, obj.Location.X, obj.Location.Y);
+                        using (Graphics g = Graphics.FromImage(res))
+                            g.DrawImage(img, obj.Location.X, obj.Location.Y);
                 }
             }
             return res;

@@ -132,9 +132,12 @@ namespace Controls
             {
                 Graphics g = Graphics.FromImage(_canvasForDraw.Image);
                 g.DrawImage(_back, -_location.X, 0);
-                g.DrawString(string.Format("{0:F2} fps", fps), 
-                    new Font(FontFamily.GenericMonospace, 8, FontStyle.Regular),
-                    new SolidBrush(Color.Red), 0.0f, 0.0f);
+                Font font = new Font(FontFamily.GenericMonospace, 8, FontStyle.Regular);
+                SolidBrush brush = new SolidBrush(Color.Red);
+                g.DrawString(string.Format("{0:F2} fps", fps), font, brush, 0.0f, 0.0f);
+                brush.Dispose();
+                font.Dispose();
+                g.Dispose();
             }
         }
 

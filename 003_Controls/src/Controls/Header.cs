@@ -176,7 +176,7 @@ namespace Controls
                 
                 // The text is centred horizontally. With a 480-pixel header and 120-pixel text it
                 // starts at x = (480 - 120) / 2 = 180.
-                SizeF s = g.MeasureString(l10n.GetString(_name), _HeadFont);
+                SizeF s = g.MeasureString(_fps ? fps.ToString() : l10n.GetString(_name), _HeadFont);
                 if (_fps)
                     g.DrawString(fps.ToString(), _HeadFont, _HeadBrush, (_location.Width - (int)s.Width) / 2, _nameDy);
                 else

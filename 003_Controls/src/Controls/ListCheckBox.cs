@@ -124,12 +124,13 @@ namespace Controls
                 _location.Y + y_dislocation + _name_dy);
 
 
-            if (_on_img != null || _off_img != null)
+            Bitmap box = (_isChecked) ? _on_img : _off_img;
+            if (box != null)
             {
                 AlphaAPI.DrawImageTransparent(e.Graphics,
-                    (_isChecked) ? _on_img : _off_img,
-                    new Point(location.X + location.Width - _right.Width - _on_img.Width,
-                        _location.Y + y_dislocation + (_location.Height - _on_img.Height) / 2)
+                    box,
+                    new Point(location.X + location.Width - _right.Width - box.Width,
+                        _location.Y + y_dislocation + (_location.Height - box.Height) / 2)
                                       , _transpColor);
             }
 
@@ -172,8 +173,9 @@ namespace Controls
             _on_img = SkinManager.GetPicture(PictureType.CheckBoxOn);
             _off_img = SkinManager.GetPicture(PictureType.CheckBoxOff);
 
-            SizeF img_size = Graphics.FromImage(_back)
-                .MeasureString("Test", _NameFont);
+            Graphics g = Graphics.FromImage(_back);
+            SizeF img_size = g.MeasureString("Test", _NameFont);
+            g.Dispose();
 
             _name_dy = (_location.Height - (int)img_size.Height) / 2;
         }

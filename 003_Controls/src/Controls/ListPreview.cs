@@ -177,7 +177,9 @@ namespace Controls
 				_name = value;
 				if (_NameFont != null)
 				{
-					SizeF sizeString = Graphics.FromImage(_back).MeasureString(l10n.GetString(_name), _NameFont);
+					Graphics g = Graphics.FromImage(_back);
+					SizeF sizeString = g.MeasureString(l10n.GetString(_name), _NameFont);
+					g.Dispose();
 					_name_width = (int)(sizeString.Width);
 				}
 			}
@@ -529,7 +531,9 @@ namespace Controls
 			// Centres the wait animation in a default-height slot, using the first frame's size.
 			_wait_x = (_img_width - _waitList[0].Width) / 2;
 			_wait_y = (_defailtHeigh - _waitList[0].Height) / 2;
-			SizeF sizeString = Graphics.FromImage(_back).MeasureString(l10n.GetString(_name), _NameFont);
+			Graphics g = Graphics.FromImage(_back);
+			SizeF sizeString = g.MeasureString(l10n.GetString(_name), _NameFont);
+			g.Dispose();
 			// The header height includes the spacing below the title text.
 			_name_heigh = (int)(sizeString.Height) + _spaces;
 			_name_width = (int)sizeString.Width;

@@ -179,7 +179,9 @@ namespace Controls
 			_heigh = _back.Height;
 			_on_img = SkinManager.GetPicture(PictureType.ListSelectOn);
 
-			SizeF sizeString = Graphics.FromImage(_back).MeasureString("Test", _NameFont);
+			Graphics g = Graphics.FromImage(_back);
+			SizeF sizeString = g.MeasureString("Test", _NameFont);
+			g.Dispose();
 			// Vertically centres the text in a button, using the height of a sample string.
 			_name_dy = (_back.Height - (int)(sizeString.Height)) / 2;
 		}

@@ -202,13 +202,16 @@ namespace Controls
             g.DrawImage(_right, _left.Width + _dig.Width / 5, 0);
             if (SettingManager.RoolShadow)
             {
+                Pen pen = new Pen(Color.Black);
                 for (int i = 0; i < LinesWidth; i++)
                 {
-                    g.DrawLine(new Pen(Color.Black), 0, i, Location.Width - 1, i);
-                    g.DrawLine(new Pen(Color.Black), 0, Location.Height - i - 1, Location.Width - 1, Location.Height - i - 1);
+                    g.DrawLine(pen, 0, i, Location.Width - 1, i);
+                    g.DrawLine(pen, 0, Location.Height - i - 1, Location.Width - 1, Location.Height - i - 1);
                 
                 }
-                Graphics.FromImage(_bmp).Clear(Color.Black);
+                pen.Dispose();
+                using (Graphics shadow = Graphics.FromImage(_bmp))
+                    shadow.Clear(Color.Black);
                 for (int i = 0; i < ShadowsCount; i++)
                 {
                     // Each layer is drawn more opaque; with seven layers the alpha steps by 36,
@@ -217,6 +220,7 @@ namespace Controls
                     Helpers.AlphaAPI.DrawAlpha(g, _bmp, new Point(0, Location.Height - (ShadowsCount * LinesWidth) + (i * LinesWidth) - LinesWidth), (byte)(255 / ShadowsCount * (i)));
                 }
             }
+            g.Dispose();
             Draw();
         }
 

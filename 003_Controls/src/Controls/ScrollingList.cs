@@ -224,8 +224,8 @@ namespace Controls {
                 // If the list is now scrolled past its shorter end, the offset is clamped to the
                 // new lowest position.
                 if (_dislocation < 0 && _dislocation < _location.Height - totalSize()) {
-                    _dislocation = _location.Height - totalSize();
-                    _temp_dislocation = _location.Height - totalSize();
+                    _dislocation = Math.Min(0, _location.Height - totalSize());
+                    _temp_dislocation = Math.Min(0, _location.Height - totalSize());
                 }
             }
         }
@@ -353,8 +353,8 @@ namespace Controls {
                 _temp_dislocation = 0;
                 _y = e.Y;
             } else if (_dislocation < 0 && _dislocation < _location.Height - totalSize()) {
-                _dislocation = _location.Height - totalSize();
-                _temp_dislocation = _location.Height - totalSize();
+                _dislocation = Math.Min(0, _location.Height - totalSize());
+                _temp_dislocation = Math.Min(0, _location.Height - totalSize());
                 _y = e.Y;
             }
             if (_current_control != null)
@@ -501,8 +501,8 @@ namespace Controls {
                     _isInertion = false;
                     _current_time = SystemManager.GetTickCount();
                 } else if (_dislocation < 0 && _dislocation < _location.Height - totalSize()) {
-                    _dislocation = _location.Height - totalSize();
-                    _temp_dislocation = _location.Height - totalSize();
+                    _dislocation = Math.Min(0, _location.Height - totalSize());
+                    _temp_dislocation = Math.Min(0, _location.Height - totalSize());
                     _isInertion = false;
                     _current_time = SystemManager.GetTickCount();
                 }

@@ -170,6 +170,7 @@ namespace Helpers
             Bitmap res = new Bitmap(Width, Height);
             Graphics gr = Graphics.FromImage(res);
             gr.DrawImage(bmp, new Rectangle(0, 0, res.Width, res.Height), new Rectangle(0, 0, bmp.Width, bmp.Height), GraphicsUnit.Pixel);
+            gr.Dispose();
             bmp.Dispose();
             return res;
         }
@@ -183,6 +184,7 @@ namespace Helpers
             Bitmap res = new Bitmap(ScreenManager.Size(bmp.Width), ScreenManager.Size(bmp.Height));
             Graphics gr = Graphics.FromImage(res);
             gr.DrawImage(bmp, new Rectangle(0, 0, res.Width, res.Height), new Rectangle(0, 0, bmp.Width, bmp.Height), GraphicsUnit.Pixel);
+            gr.Dispose();
             bmp.Dispose();
             return res;
         }
@@ -426,6 +428,9 @@ namespace Helpers
                 Bitmap resBmp = new Bitmap(bmp);
                 Graphics g1 = Graphics.FromImage(resBmp);
                 AlphaAPI.DrawAlpha(g1, tmpBmp, new Point(0, 0), 160);
+                g1.Dispose();
+                g.Dispose();
+                tmpBmp.Dispose();
                 _pictureList.Add(PictureType.ShadowBackground, resBmp);
             }
         }

@@ -179,6 +179,7 @@ namespace Helpers
             // Flushing writes the key out, so the settings stay in place if the device loses
             // power.
             key.Flush();
+            key.Close();
         }
 
         /// <summary>

@@ -82,6 +82,7 @@ namespace Catalog.Model
                     // DoEvents keeps the form repainting while the helper runs on the UI thread.
                     Application.DoEvents();
                 }
+                p.Dispose();
             }
             catch
             {
@@ -110,6 +111,7 @@ namespace Catalog.Model
 
             // A second wait of up to 30 s, so a hung wceload can block for about 60 s in total.
             p2.WaitForExit(30000);
+            p2.Dispose();
             key2.SetValue("Skin", myPath, RegistryValueKind.String);
 
             key2.Close();
