@@ -442,6 +442,7 @@ namespace Controls
                     _canvasForDraw.Image = null;
                 }
                 _canvasForDraw.Image = new Bitmap(Location.Width, Location.Height);
+                if (_bmp != null) _bmp.Dispose();
                 _bmp = new Bitmap(Location.Width, Math.Max(LinesWidth, 1));
             }
             GC.Collect();

@@ -557,7 +557,8 @@ namespace Controls {
             _canvasForDraw.Size = _location.Size;
             _canvasForDraw.Location = _location.Location;
             // The canvas bitmap is created again only when its size differs; the old one is
-            // disposed first.
+            // disposed first, after the Graphics that drew on it.
+            if (_PaintEventArgs != null) _PaintEventArgs.Graphics.Dispose();
             if (_canvasForDraw.Image == null || _canvasForDraw.Image.Size != _location.Size) {
                 if (_canvasForDraw.Image != null) {
                     _canvasForDraw.Image.Dispose();

@@ -470,6 +470,8 @@ namespace Helpers
             {
                 gr.DrawImage(bmpC, i, 0);
             }
+            gr.Dispose();
+            bmpC.Dispose();
             // The tiled strip is scaled afterwards and disposed by ResizePicture unless Size
             // leaves it unchanged.
             _pictureList.Add(PictureType.ListButtonCenter, ResizePicture(resBmp));
@@ -525,6 +527,9 @@ namespace Helpers
                 g.DrawImage(background, 0, i);
             }
             g.DrawImage(center, 0, (param - center.Height) / 2);
+            g.Dispose();
+            center.Dispose();
+            background.Dispose();
 
             _pictureList.Add(Controls.PictureType.DigitsRight, ResizePicture(dig));
         }
@@ -541,6 +546,9 @@ namespace Helpers
                 g.DrawImage(background, 0, i);
             }
             g.DrawImage(center, 0, (param - center.Height) / 2);
+            g.Dispose();
+            center.Dispose();
+            background.Dispose();
 
             _pictureList.Add(Controls.PictureType.DigitsLeft, ResizePicture(dig));
         }
@@ -607,9 +615,13 @@ namespace Helpers
                     Bitmap shadow = new Bitmap(dig);
                     // Black is blended at 255 - 255 / count * i with integer division: a count of
                     // 5 gives 204, 153, 102, 51 and 0. A count of 0 or less yields an empty list.
-                    AlphaAPI.DrawAlpha(Graphics.FromImage(shadow), tmpBmp, new Point(0, 0), (byte)(255 - 255 / ShadowsCount * i));
+                    using (Graphics gs = Graphics.FromImage(shadow))
+                        AlphaAPI.DrawAlpha(gs, tmpBmp, new Point(0, 0), (byte)(255 - 255 / ShadowsCount * i));
                     _digitsShadowList.Add(shadow);
                 }
+                g1.Dispose();
+                g.Dispose();
+                tmpBmp.Dispose();
             }
             return _digitsShadowList;
         }

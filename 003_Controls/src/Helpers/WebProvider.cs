@@ -112,8 +112,11 @@ namespace Helpers
                     
                     if (hashAsString.ToLower() == MD5.ToLower())
                         return true;
-                    else 
+                    else
+                    {
+                        File.Delete(filename);
                         return false;
+                    }
                 }
                 else
                 {
@@ -367,11 +370,11 @@ namespace Helpers
                         "1",
                         Uri.EscapeDataString(message),
                         Uri.EscapeDataString(description),
-                        GetDataForLog(),
+                        Uri.EscapeDataString(GetDataForLog()),
                         "1173",
                         SystemManager.DeviceID,
                         Loger.GetTime(),
-                        email
+                        Uri.EscapeDataString(email)
                     ));
                     return true;
                 }
@@ -392,7 +395,7 @@ namespace Helpers
                             "2",
                             Uri.EscapeDataString(message),
                             Uri.EscapeDataString(tmp),
-                            GetDataForLog(),
+                            Uri.EscapeDataString(GetDataForLog()),
                             "1173",
                             SystemManager.DeviceID,
                             Loger.GetTime()
@@ -408,7 +411,7 @@ namespace Helpers
                             "2", 
                             Uri.EscapeDataString(message), 
                             Uri.EscapeDataString(description),
-                            GetDataForLog(),
+                            Uri.EscapeDataString(GetDataForLog()),
                             "1173",
                             SystemManager.DeviceID,
                             Loger.GetTime()

@@ -245,7 +245,7 @@ namespace Registration.Presenter
                     SendPost(string.Format(param, "ClientReport", Uri.EscapeDataString(Version.Ver),
                         Environment.OSVersion.Platform, Environment.OSVersion.Version,
                         "1", Uri.EscapeDataString(message), Uri.EscapeDataString(description),
-                        GetDataForLog(), Parametrs.ProductID, SystemManager.DeviceID, Loger.GetTime(), email));
+                        Uri.EscapeDataString(GetDataForLog()), Parametrs.ProductID, SystemManager.DeviceID, Loger.GetTime(), email));
                     return true;
                 }
                 while( !String.IsNullOrEmpty( description ) )
@@ -259,7 +259,7 @@ namespace Registration.Presenter
                         SendPost(string.Format(param, "ClientReport", Uri.EscapeDataString(Version.Ver), 
                             Environment.OSVersion.Platform, Environment.OSVersion.Version,
                             "2", Uri.EscapeDataString(message), Uri.EscapeDataString(d), 
-                            GetDataForLog(), Parametrs.ProductID, SystemManager.DeviceID, Loger.GetTime()));
+                            Uri.EscapeDataString(GetDataForLog()), Parametrs.ProductID, SystemManager.DeviceID, Loger.GetTime()));
                     }
                     else
                     {
@@ -268,7 +268,7 @@ namespace Registration.Presenter
                         SendPost(string.Format(param, "ClientReport", Uri.EscapeDataString(Version.Ver), 
                             Environment.OSVersion.Platform, Environment.OSVersion.Version,
                             "2", Uri.EscapeDataString(message), Uri.EscapeDataString(description), 
-                            GetDataForLog(), Parametrs.ProductID, SystemManager.DeviceID, Loger.GetTime()));
+                            Uri.EscapeDataString(GetDataForLog()), Parametrs.ProductID, SystemManager.DeviceID, Loger.GetTime()));
                         return true;
                     }
                 }
