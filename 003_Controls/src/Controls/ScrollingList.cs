@@ -222,7 +222,7 @@ namespace Controls {
                     }
                 }
                 // If the list is now scrolled past its shorter end, the offset is clamped to the
-                // new lowest position.
+                // new lowest position, or to the top when the list no longer fills the view.
                 if (_dislocation < 0 && _dislocation < _location.Height - totalSize()) {
                     _dislocation = Math.Min(0, _location.Height - totalSize());
                     _temp_dislocation = Math.Min(0, _location.Height - totalSize());
