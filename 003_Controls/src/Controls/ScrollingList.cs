@@ -225,7 +225,7 @@ namespace Controls {
                 // new lowest position, or to the top when the list no longer fills the view.
                 if (_dislocation < 0 && _dislocation < _location.Height - totalSize()) {
                     _dislocation = Math.Min(0, _location.Height - totalSize());
-                    _temp_dislocation = Math.Min(0, _location.Height - totalSize());
+                    _temp_dislocation = _dislocation;
                 }
             }
         }
@@ -354,7 +354,7 @@ namespace Controls {
                 _y = e.Y;
             } else if (_dislocation < 0 && _dislocation < _location.Height - totalSize()) {
                 _dislocation = Math.Min(0, _location.Height - totalSize());
-                _temp_dislocation = Math.Min(0, _location.Height - totalSize());
+                _temp_dislocation = _dislocation;
                 _y = e.Y;
             }
             if (_current_control != null)
@@ -502,7 +502,7 @@ namespace Controls {
                     _current_time = SystemManager.GetTickCount();
                 } else if (_dislocation < 0 && _dislocation < _location.Height - totalSize()) {
                     _dislocation = Math.Min(0, _location.Height - totalSize());
-                    _temp_dislocation = Math.Min(0, _location.Height - totalSize());
+                    _temp_dislocation = _dislocation;
                     _isInertion = false;
                     _current_time = SystemManager.GetTickCount();
                 }
