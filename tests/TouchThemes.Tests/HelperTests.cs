@@ -129,7 +129,7 @@ namespace TouchThemes.Tests
                 Click(main, "menuCountry");
                 Form country = app.WaitScreen("CountryForm");
                 country.Invoke(new Action(() => ((ComboBox)PhoneApp.Get(country, "cmbCountries")).SelectedItem = "Germany"));
-                Click(country, "btnBack");
+                Click(country, "btnSet");
                 main = Confirmation(app);
                 Assert.Equal("Germany", Text(main, "linkLabelCountry"));
                 Assert.Equal("€1.99", Text(main, "labelPrice"));

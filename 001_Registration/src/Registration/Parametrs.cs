@@ -148,8 +148,7 @@ namespace Registration
             {
                 try
                 {
-                    int reselerId = (int)Microsoft.Win32.Registry.GetValue(REGISTRY_PATH, "ReselerID", 0);
-                    return reselerId;
+                    return (int)Microsoft.Win32.Registry.GetValue(REGISTRY_PATH, "ReselerID", 0);
                 }
                 catch
                 {
@@ -199,7 +198,7 @@ namespace Registration
             }
         }
 
-        private static bool ap = false;
+        private static bool _HasSubscrable = false;
         /// <summary>
         /// Kept in memory only, unlike the registry-backed preferences around it.
         /// </summary>
@@ -207,11 +206,11 @@ namespace Registration
         {
             get
             {
-                return ap;
+                return _HasSubscrable;
             }
             set
             {
-                ap = value;
+                _HasSubscrable = value;
             }
         }
 

@@ -15,7 +15,6 @@ namespace Registration.Presenter
     /// </summary>
     class WebProvider
     {
-         // Methods
         /// <summary>
         /// Закачать файл с сервера
         /// </summary>
@@ -34,16 +33,16 @@ namespace Registration.Presenter
 
                 int offset = 0;
 
-                int size200 = 5000;
-                byte[] temp = new byte[size200];
+                int read = 5000;
+                byte[] temp = new byte[read];
 
                 System.IO.FileStream file = new FileStream(@"\Program Files\galreLin\" + filename, FileMode.Create, FileAccess.ReadWrite);
-                while (size200 > 0)
+                while (read > 0)
                 {
 
-                    size200 = webStream.Read(temp, 0, 5000);
-                    file.Write(temp, 0, size200);
-                    offset += size200;
+                    read = webStream.Read(temp, 0, temp.Length);
+                    file.Write(temp, 0, read);
+                    offset += read;
                     if (Process != null)
                         Process(offset.ToString() + "/" + size, null);
                 }
@@ -226,11 +225,11 @@ namespace Registration.Presenter
         {
             try
             {
-                bool f = false;
+                bool feedback = false;
                 string email = "";
                 if (description.IndexOf("FeedbackFromUser") != -1)
                 {
-                    f = true;
+                    feedback = true;
                     int i = description.IndexOf("UserEmail:");
                     email = description.Substring(i + 10);
                     email = email.Split('\r')[0];
@@ -238,7 +237,7 @@ namespace Registration.Presenter
                 }
 
                 description = "SendTime = " + Loger.GetTime() + "\r\n" + description;
-                if (f)
+                if (feedback)
                 {
                     string param = "method={0}&clientVersion={1}&os={2}&osVersion={3}&reportType={4}&subject={5}&body={6}&enviroment={7}&productId={8}&deviceId={9}&deviceTime={10}&userEmail={11}";
 

@@ -19,12 +19,12 @@ namespace Registration.View
 		private System.Windows.Forms.MainMenu mainMenu1;
 		private System.Windows.Forms.Label labelCountry;
         private System.Windows.Forms.ComboBox cmbCountries;
-		private System.Windows.Forms.MenuItem menuItem1;
+		private System.Windows.Forms.MenuItem menuBack;
 		private System.Windows.Forms.Label labelName;
 		private System.Windows.Forms.Panel panelBackground;
         private Label labelBottom;
-        private Button btnBack;
-        private MenuItem menuItem2;
+        private Button btnSet;
+        private MenuItem menuSet;
 
 		protected override void Dispose( bool disposing )
 		{
@@ -48,31 +48,31 @@ namespace Registration.View
 		private void InitializeComponent()
 		{
             this.mainMenu1 = new System.Windows.Forms.MainMenu();
-            this.menuItem1 = new System.Windows.Forms.MenuItem();
-            this.menuItem2 = new System.Windows.Forms.MenuItem();
+            this.menuBack = new System.Windows.Forms.MenuItem();
+            this.menuSet = new System.Windows.Forms.MenuItem();
             this.labelCountry = new System.Windows.Forms.Label();
             this.cmbCountries = new System.Windows.Forms.ComboBox();
             this.labelName = new System.Windows.Forms.Label();
             this.panelBackground = new System.Windows.Forms.Panel();
-            this.btnBack = new System.Windows.Forms.Button();
+            this.btnSet = new System.Windows.Forms.Button();
             this.labelBottom = new System.Windows.Forms.Label();
             this.panelBackground.SuspendLayout();
             this.SuspendLayout();
             // 
             // mainMenu1
             // 
-            this.mainMenu1.MenuItems.Add(this.menuItem1);
-            this.mainMenu1.MenuItems.Add(this.menuItem2);
+            this.mainMenu1.MenuItems.Add(this.menuBack);
+            this.mainMenu1.MenuItems.Add(this.menuSet);
             // 
-            // menuItem1
+            // menuBack
             // 
-            this.menuItem1.Text = "Back";
-            this.menuItem1.Click += new System.EventHandler(this.menuItem1_Click);
+            this.menuBack.Text = "Back";
+            this.menuBack.Click += new System.EventHandler(this.menuBack_Click);
             // 
-            // menuItem2
+            // menuSet
             // 
-            this.menuItem2.Text = "Set";
-            this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+            this.menuSet.Text = "Set";
+            this.menuSet.Click += new System.EventHandler(this.menuSet_Click);
             // 
             // labelCountry
             // 
@@ -113,26 +113,26 @@ namespace Registration.View
                         | System.Windows.Forms.AnchorStyles.Left)
                         | System.Windows.Forms.AnchorStyles.Right)));
             this.panelBackground.BackColor = System.Drawing.Color.White;
-            this.panelBackground.Controls.Add(this.btnBack);
+            this.panelBackground.Controls.Add(this.btnSet);
             this.panelBackground.Controls.Add(this.labelCountry);
             this.panelBackground.Controls.Add(this.cmbCountries);
             this.panelBackground.Location = new System.Drawing.Point(8, 28);
             this.panelBackground.Name = "panelBackground";
             this.panelBackground.Size = new System.Drawing.Size(224, 219);
             // 
-            // btnBack
+            // btnSet
             // 
-            this.btnBack.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)
+            this.btnSet.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)
                         | System.Windows.Forms.AnchorStyles.Right)));
-            this.btnBack.BackColor = System.Drawing.Color.DarkOrange;
-            this.btnBack.Font = new System.Drawing.Font("Tahoma", 18F, System.Drawing.FontStyle.Bold);
-            this.btnBack.ForeColor = System.Drawing.Color.White;
-            this.btnBack.Location = new System.Drawing.Point(8, 154);
-            this.btnBack.Name = "btnBack";
-            this.btnBack.Size = new System.Drawing.Size(208, 57);
-            this.btnBack.TabIndex = 3;
-            this.btnBack.Text = "Set";
-            this.btnBack.Click += new System.EventHandler(this.btnBack_Click);
+            this.btnSet.BackColor = System.Drawing.Color.DarkOrange;
+            this.btnSet.Font = new System.Drawing.Font("Tahoma", 18F, System.Drawing.FontStyle.Bold);
+            this.btnSet.ForeColor = System.Drawing.Color.White;
+            this.btnSet.Location = new System.Drawing.Point(8, 154);
+            this.btnSet.Name = "btnSet";
+            this.btnSet.Size = new System.Drawing.Size(208, 57);
+            this.btnSet.TabIndex = 3;
+            this.btnSet.Text = "Set";
+            this.btnSet.Click += new System.EventHandler(this.btnSet_Click);
             // 
             // labelBottom
             // 
@@ -179,9 +179,9 @@ namespace Registration.View
         {
             InitializeComponent();
             this.labelCountry.Text = Registration.Model.l10n.GetString("curcoun");
-            this.menuItem1.Text = Registration.Model.l10n.GetString("back");
-            this.menuItem2.Text = Registration.Model.l10n.GetString("set");
-            this.btnBack.Text = Registration.Model.l10n.GetString("set");
+            this.menuBack.Text = Registration.Model.l10n.GetString("back");
+            this.menuSet.Text = Registration.Model.l10n.GetString("set");
+            this.btnSet.Text = Registration.Model.l10n.GetString("set");
             this.labelBottom.Text = Registration.Model.l10n.GetString("pow");
 			this.Text = Registration.Model.l10n.GetString("activ");
             labelName.Text = productName;
@@ -241,7 +241,7 @@ namespace Registration.View
 
        
 
-        private void menuItem1_Click(object sender, EventArgs e)
+        private void menuBack_Click(object sender, EventArgs e)
         {
             // On a modal dialog, setting DialogResult ends it once the handler returns, so no
             // explicit Close is needed.
@@ -252,7 +252,7 @@ namespace Registration.View
             }
         }
 
-        private void btnBack_Click(object sender, EventArgs e)
+        private void btnSet_Click(object sender, EventArgs e)
         {
             // The empty-text guard means handlers never run without a chosen country. The form
             // closes either way.
@@ -265,9 +265,9 @@ namespace Registration.View
         }
 
         /// <summary>
-        /// Same steps as btnBack_Click, so the menu and the button behave identically.
+        /// Same steps as btnSet_Click, so the menu and the button behave identically.
         /// </summary>
-        private void menuItem2_Click(object sender, EventArgs e)
+        private void menuSet_Click(object sender, EventArgs e)
         {
             if (ChangeCountry != null && !string.IsNullOrEmpty(this.cmbCountries.Text))
             {

@@ -219,16 +219,7 @@ namespace Registration.View
             System.Text.RegularExpressions.Regex reStrict = new System.Text.RegularExpressions.Regex(patternStrict,
                 System.Text.RegularExpressions.RegexOptions.IgnorePatternWhitespace);
 
-            bool isStrict = false;
-            if (String.IsNullOrEmpty(email))
-            {
-                isStrict = false;
-            }
-            else
-            {
-                isStrict = reStrict.IsMatch(email);
-            }
-            return isStrict;
+            return reStrict.IsMatch(email);
         }
 
         #region privateMETHODS

@@ -31,20 +31,20 @@ namespace Registration.View
             this.btnReg = new System.Windows.Forms.Button();
             this.mainMenu1 = new System.Windows.Forms.MainMenu();
             this.menuActivate = new System.Windows.Forms.MenuItem();
-            this.menuItem2 = new System.Windows.Forms.MenuItem();
+            this.menuMenu = new System.Windows.Forms.MenuItem();
             this.menuRestore = new System.Windows.Forms.MenuItem();
             this.menuItem1 = new System.Windows.Forms.MenuItem();
             this.menuCountry = new System.Windows.Forms.MenuItem();
             this.menuTerms = new System.Windows.Forms.MenuItem();
             this.menuAbout = new System.Windows.Forms.MenuItem();
             this.menuItem5 = new System.Windows.Forms.MenuItem();
-            this.menuItem4 = new System.Windows.Forms.MenuItem();
+            this.menuAdvanced = new System.Windows.Forms.MenuItem();
             this.menuAutorestore = new System.Windows.Forms.MenuItem();
             this.menuItem3 = new System.Windows.Forms.MenuItem();
             this.menuExit = new System.Windows.Forms.MenuItem();
             this.labelName = new System.Windows.Forms.Label();
             this.panelBackground = new System.Windows.Forms.Panel();
-            this.label1 = new System.Windows.Forms.Label();
+            this.labelTax = new System.Windows.Forms.Label();
             this.linkLabelCountry = new System.Windows.Forms.LinkLabel();
             this.labelCountry = new System.Windows.Forms.Label();
             this.linkLabelToTerms = new System.Windows.Forms.LinkLabel();
@@ -74,26 +74,26 @@ namespace Registration.View
             // mainMenu1
             // 
             this.mainMenu1.MenuItems.Add(this.menuActivate);
-            this.mainMenu1.MenuItems.Add(this.menuItem2);
+            this.mainMenu1.MenuItems.Add(this.menuMenu);
             // 
             // menuActivate
             // 
             this.menuActivate.Text = "Activate";
             this.menuActivate.Click += new System.EventHandler(this.menuActivate_Click);
             // 
-            // menuItem2
+            // menuMenu
             // 
-            this.menuItem2.MenuItems.Add(this.menuRestore);
-            this.menuItem2.MenuItems.Add(this.menuItem1);
-            this.menuItem2.MenuItems.Add(this.menuCountry);
-            this.menuItem2.MenuItems.Add(this.menuTerms);
-            this.menuItem2.MenuItems.Add(this.menuAbout);
-            this.menuItem2.MenuItems.Add(this.menuItem5);
-            this.menuItem2.MenuItems.Add(this.menuFeedback);
-            this.menuItem2.MenuItems.Add(this.menuItem4);
-            this.menuItem2.MenuItems.Add(this.menuItem3);
-            this.menuItem2.MenuItems.Add(this.menuExit);
-            this.menuItem2.Text = "Menu";
+            this.menuMenu.MenuItems.Add(this.menuRestore);
+            this.menuMenu.MenuItems.Add(this.menuItem1);
+            this.menuMenu.MenuItems.Add(this.menuCountry);
+            this.menuMenu.MenuItems.Add(this.menuTerms);
+            this.menuMenu.MenuItems.Add(this.menuAbout);
+            this.menuMenu.MenuItems.Add(this.menuItem5);
+            this.menuMenu.MenuItems.Add(this.menuFeedback);
+            this.menuMenu.MenuItems.Add(this.menuAdvanced);
+            this.menuMenu.MenuItems.Add(this.menuItem3);
+            this.menuMenu.MenuItems.Add(this.menuExit);
+            this.menuMenu.Text = "Menu";
             // 
             // menuRestore
             // 
@@ -123,10 +123,10 @@ namespace Registration.View
             // 
             this.menuItem5.Text = "-";
             // 
-            // menuItem4
+            // menuAdvanced
             // 
-            this.menuItem4.MenuItems.Add(this.menuAutorestore);
-            this.menuItem4.Text = "Advanced";
+            this.menuAdvanced.MenuItems.Add(this.menuAutorestore);
+            this.menuAdvanced.Text = "Advanced";
             // 
             // menuAutorestore
             // 
@@ -160,7 +160,7 @@ namespace Registration.View
                         | System.Windows.Forms.AnchorStyles.Left)
                         | System.Windows.Forms.AnchorStyles.Right)));
             this.panelBackground.BackColor = System.Drawing.Color.White;
-            this.panelBackground.Controls.Add(this.label1);
+            this.panelBackground.Controls.Add(this.labelTax);
             this.panelBackground.Controls.Add(this.linkLabelCountry);
             this.panelBackground.Controls.Add(this.labelCountry);
             this.panelBackground.Controls.Add(this.linkLabelToTerms);
@@ -172,14 +172,14 @@ namespace Registration.View
             this.panelBackground.Name = "panelBackground";
             this.panelBackground.Size = new System.Drawing.Size(224, 219);
             // 
-            // label1
+            // labelTax
             // 
-            this.label1.ForeColor = System.Drawing.Color.Gray;
-            this.label1.Location = new System.Drawing.Point(8, 64);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(205, 14);
-            this.label1.Text = "Price without taxes.";
-            this.label1.TextAlign = System.Drawing.ContentAlignment.TopCenter;
+            this.labelTax.ForeColor = System.Drawing.Color.Gray;
+            this.labelTax.Location = new System.Drawing.Point(8, 64);
+            this.labelTax.Name = "labelTax";
+            this.labelTax.Size = new System.Drawing.Size(205, 14);
+            this.labelTax.Text = "Price without taxes.";
+            this.labelTax.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
             // linkLabelCountry
             // 
@@ -291,7 +291,7 @@ namespace Registration.View
         private System.Windows.Forms.Label labelName;
         private System.Windows.Forms.Panel panelBackground;
         private System.Windows.Forms.Label labelBottom;
-        private System.Windows.Forms.MenuItem menuItem2;
+        private System.Windows.Forms.MenuItem menuMenu;
         private System.Windows.Forms.MenuItem menuRestore;
         private System.Windows.Forms.Label labelPrice;
         private System.Windows.Forms.Label labelOrderBySMS;
@@ -305,10 +305,10 @@ namespace Registration.View
         private System.Windows.Forms.MenuItem menuTerms;
         private System.Windows.Forms.MenuItem menuItem3;
         private System.Windows.Forms.MenuItem menuExit;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label labelTax;
         private System.Windows.Forms.MenuItem menuAutorestore;
         private System.Windows.Forms.MenuItem menuItem5;
-        private System.Windows.Forms.MenuItem menuItem4;
+        private System.Windows.Forms.MenuItem menuAdvanced;
         private System.Windows.Forms.MenuItem menuFeedback;
     }
 }

@@ -131,20 +131,19 @@ namespace Registration.View
                         btnReg.Text = Model.l10n.GetString("act") + "!";
 
                         menuActivate.Text = Model.l10n.GetString("act");
-                        menuItem2.Text = Model.l10n.GetString("menu");
+                        menuMenu.Text = Model.l10n.GetString("menu");
                         menuRestore.Text = Model.l10n.GetString("rstkey") + "..." ;
                         menuCountry.Text = Model.l10n.GetString("chcn") + "...";
                         menuTerms.Text = Model.l10n.GetString("terms") + "...";
                         menuAbout.Text = Model.l10n.GetString("about") + "...";
                         menuExit.Text = Model.l10n.GetString("close"); 
-                        label1.Text = Model.l10n.GetString("tax");
+                        labelTax.Text = Model.l10n.GetString("tax");
                         labelCountry.Text = Model.l10n.GetString("coun") + ":";
                         linkLabelToTerms.Text = Model.l10n.GetString("terms");
                         labelTerms.Text = Model.l10n.GetString("pres");
                         labelOrderBySMS.Text = Model.l10n.GetString("prem");
                         labelBottom.Text = Model.l10n.GetString("pow");
                         Text = Model.l10n.GetString("activ");
-                        menuItem2.Text = Model.l10n.GetString("menu"); 
                         // parametrs follows ShowConfirmationForm's order: name, price, country,
                         // autorestore. Index 3 is unboxed to bool, so any other type throws
                         // InvalidCastException.
@@ -493,8 +492,8 @@ namespace Registration.View
         }
 
         /// <summary>
-        /// This handler is never attached to the notify form in the code shown, so RepeatProcess is
-        /// not raised from here.
+        /// This handler is never attached to the notify form, so RepeatProcess is not raised from
+        /// here.
         /// </summary>
         void _notifyForm_RepeatProcess(object sender, EventArgs e)
         {
