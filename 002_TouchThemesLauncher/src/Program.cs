@@ -23,8 +23,8 @@ namespace Touch_Themes_Launcher
         [MTAThread]
         static void Main()
         {
-            string pathname = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName.ToString()) + @"\Touch Themes.exe";
-            string pathname_new = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName.ToString()) + @"\Touch Themes_new.exe";
+            string pathname = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName) + @"\Touch Themes.exe";
+            string pathname_new = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName) + @"\Touch Themes_new.exe";
 
             try
             {
@@ -35,9 +35,9 @@ namespace Touch_Themes_Launcher
 
                 if (LoadSettings() && TestVersion())
                 {
-                    RegistryKey regKey3 = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog");
-                    regKey3.SetValue("update", DateTime.Now.Day);
-                    regKey3.Close();
+                    RegistryKey regKey = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog");
+                    regKey.SetValue("update", DateTime.Now.Day);
+                    regKey.Close();
 
                     if (MessageBox.Show("Do you whant to download new version of Touch Themes?", "Update", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
                     {
@@ -62,9 +62,9 @@ namespace Touch_Themes_Launcher
             {
                 MessageBox.Show("Error");
 
-                RegistryKey regKey3 = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog");
-                regKey3.SetValue("update", 1000);
-                regKey3.Close();
+                RegistryKey regKey = Registry.CurrentUser.CreateSubKey(@"Software\JalnoVex\Catalog");
+                regKey.SetValue("update", 1000);
+                regKey.Close();
             }
 
             int ResID = 10;
@@ -100,9 +100,9 @@ namespace Touch_Themes_Launcher
 
                 int sizeOfData = 0;
 
-                int i = 5000;
+                int read = 5000;
 
-                byte[] bytes = new byte[i];
+                byte[] bytes = new byte[read];
 
                 if (!Directory.Exists(Path.GetDirectoryName(filename)))
                 {
@@ -111,13 +111,13 @@ namespace Touch_Themes_Launcher
 
                 sw = new FileStream(filename, FileMode.Create, FileAccess.ReadWrite);
 
-                while (i > 0)
+                while (read > 0)
                 {
-                    i = stream.Read(bytes, 0, 5000);
+                    read = stream.Read(bytes, 0, bytes.Length);
 
-                    sw.Write(bytes, 0, i);
+                    sw.Write(bytes, 0, read);
 
-                    sizeOfData += i;
+                    sizeOfData += read;
 
                     UpdateBar(sizeOfData);
                 }
@@ -223,8 +223,6 @@ namespace Touch_Themes_Launcher
                     return false;
                 }
 
-                val = null;
-
                 val = regKey.GetValue("new_version");
 
                 if (val != null)
@@ -235,8 +233,6 @@ namespace Touch_Themes_Launcher
                 {
                     return false;
                 }
-
-                val = null;
 
                 val = regKey.GetValue("new_version_link");
 
@@ -249,8 +245,6 @@ namespace Touch_Themes_Launcher
                     return false;
                 }
 
-                val = null;
-
                 val = regKey.GetValue("new_version_md5");
 
                 if (val != null)
@@ -262,8 +256,6 @@ namespace Touch_Themes_Launcher
                     return false;
                 }
 
-                val = null;
-
                 val = regKey.GetValue("new_version_size");
 
                 if (val != null)
@@ -274,8 +266,6 @@ namespace Touch_Themes_Launcher
                 {
                     return false;
                 }
-
-                val = null;
 
                 val = regKey.GetValue("update");
 
