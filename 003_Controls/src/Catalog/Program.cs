@@ -50,17 +50,17 @@ namespace Catalog {
                     PowerPolicyNotify(PowerMode.UnattendedMode, 1);
 
                     TSK = new List<string>();
-                    string Temporary_path = SystemManager.GetMyDocumentsPath();
+                    string myDocuments = SystemManager.GetMyDocumentsPath();
 
                     //Поиск тем в папках устройства и на карте памяти
-                    SearchFolderToThemes(Temporary_path);
+                    SearchFolderToThemes(myDocuments);
                     // Themes are searched in My Documents, its Themes subfolder, \Windows and the
                     // storage card's Themes folder under the same path as in My Documents.
-                    SearchFolderToThemes(Temporary_path + @"\Themes");
+                    SearchFolderToThemes(myDocuments + @"\Themes");
                     SearchFolderToThemes(@"\Windows");
                     string sc = SystemManager.GetStorageCard();
                     if (!string.IsNullOrEmpty(sc)) {
-                        SearchFolderToThemes(sc + Temporary_path + @"\Themes");
+                        SearchFolderToThemes(sc + myDocuments + @"\Themes");
                     }
 
                     // At least two other themes are required; with zero or one, nothing is applied

@@ -91,7 +91,7 @@ namespace Helpers
 
                 while (count > 0)
                 {
-                    count = stream.Read(buffer, 0, 5000);
+                    count = stream.Read(buffer, 0, buffer.Length);
                     
                     saveFileStream.Write(buffer, 0, count);
                     totalBytesCount = totalBytesCount + count;

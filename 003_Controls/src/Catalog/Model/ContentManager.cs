@@ -32,10 +32,9 @@ namespace Catalog.Model
         /// </summary>
         public static void AplayTheme(string path)
         {
-            string myPath = path;
             // wceload arguments: install silently, keep no uninstall entry and do not delete the
             // source file. The path is quoted so spaces survive.
-            string param = string.Format("/safe /noui /nouninstall /delete 0 \"{0}\"", myPath);
+            string param = string.Format("/safe /noui /nouninstall /delete 0 \"{0}\"", path);
 
             // OpenSubKey returns null when the key is absent, so the foreach below throws and
             // nothing after it runs.
@@ -73,7 +72,7 @@ namespace Catalog.Model
             try
             {
                 p = new Process();
-                p.StartInfo = new ProcessStartInfo(SystemManager.GetProgrammPath() + @"\cusTSK.exe", @"""" + myPath + @"""");
+                p.StartInfo = new ProcessStartInfo(SystemManager.GetProgrammPath() + @"\cusTSK.exe", @"""" + path + @"""");
                 p.Start();
                 while (time < 30000 && !p.HasExited)
                 {
@@ -88,14 +87,14 @@ namespace Catalog.Model
             {
             }
 
-            RegistryKey key2 = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Today", true);
+            RegistryKey todayKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Today", true);
 
             // Both values are deleted with throwOnMissingValue false, so missing values are not an
             // error.
-            key2.DeleteValue("DPI", false);
-            key2.DeleteValue("UseStartImage", false);
+            todayKey.DeleteValue("DPI", false);
+            todayKey.DeleteValue("UseStartImage", false);
 
-            key2.Flush();
+            todayKey.Flush();
 
             Process p2 = new Process();
             p2.StartInfo = new ProcessStartInfo(@"\Windows\wceload.exe", param);
@@ -112,9 +111,9 @@ namespace Catalog.Model
             // A second wait of up to 30 s, so a hung wceload can block for about 60 s in total.
             p2.WaitForExit(30000);
             p2.Dispose();
-            key2.SetValue("Skin", myPath, RegistryValueKind.String);
+            todayKey.SetValue("Skin", path, RegistryValueKind.String);
 
-            key2.Close();
+            todayKey.Close();
             // WM_WININICHANGE is broadcast to every top-level window so the shell reloads the
             // Today settings; 242 is passed as wParam unchanged.
             SendMessage((IntPtr)HWND_BROADCAST, WM_WININICHANGE, 242, 0);
@@ -205,12 +204,12 @@ namespace Catalog.Model
                 string md5 = "";
                 WebProvider.GetLastVersion("Content", ref url, ref refPageUrl, ref md5);
                 if (string.IsNullOrEmpty(url)) return false;
-                string md51 = "";
+                string localMd5 = "";
                 if (File.Exists(path))
-                    md51 = SystemManager.CalculateHash(path);
+                    localMd5 = SystemManager.CalculateHash(path);
                 // A local file whose hash matches is reused; otherwise the download must succeed
                 // or loading fails.
-                if ((md51 != md5) && !WebProvider.DownloadFile(url, path, md5)) return false;
+                if ((localMd5 != md5) && !WebProvider.DownloadFile(url, path, md5)) return false;
                 //Load content list from file
                 themes = new Dictionary<string, List<Theme>>();
                 FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read);
@@ -283,10 +282,10 @@ namespace Catalog.Model
                 string md5 = "";
                 WebProvider.GetLastVersion("Program", ref url, ref refPageUrl, ref md5);
                 if (string.IsNullOrEmpty(url)) return false;
-                string md51 = "";
+                string localMd5 = "";
                 if (File.Exists(path))
-                    md51 = SystemManager.CalculateHash(path);
-                if ((md51 != md5) && !WebProvider.DownloadFile(url, path, md5)) return false;
+                    localMd5 = SystemManager.CalculateHash(path);
+                if ((localMd5 != md5) && !WebProvider.DownloadFile(url, path, md5)) return false;
                 //Load content list from file
                 programs = new List<Program>();
                 FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read);
@@ -301,19 +300,19 @@ namespace Catalog.Model
                     if (string.IsNullOrEmpty(line)) continue;
                     string[] words = line.Split('\t');
                     if (words.Length < 7) continue;
-                    Program theme = new Program();
-                    theme.isSystem = false;
-                    theme.Name = words[0];    
-                    theme.Hash = words[1];    
-                    theme.Groop = words[2];    
-                    theme.Description = words[3];    
-                    theme.Resoltion = words[4];   
-                    theme.IsFree = words[6] == "1";
-                    theme.Path = "";
+                    Program program = new Program();
+                    program.isSystem = false;
+                    program.Name = words[0];    
+                    program.Hash = words[1];    
+                    program.Groop = words[2];    
+                    program.Description = words[3];    
+                    program.Resoltion = words[4];   
+                    program.IsFree = words[6] == "1";
+                    program.Path = "";
                     // Items in this group are never added to the list.
-                    if (theme.Groop == "Erotik")
+                    if (program.Groop == "Erotik")
                         continue;
-                    programs.Add(theme);
+                    programs.Add(program);
                 }
             }
             catch (Exception e)

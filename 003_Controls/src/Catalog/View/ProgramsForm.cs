@@ -103,8 +103,8 @@ namespace Catalog.View
                     programsPrev.Name = "Programs";
                     // Programs are added before any preview is fetched, so the names show first
                     // and each icon replaces its waiting state as it loads.
-                    foreach (Catalog.Model.Program themeCount in programs)
-                        programsPrev.Add(themeCount);
+                    foreach (Catalog.Model.Program program in programs)
+                        programsPrev.Add(program);
                     foreach (Controls.PreviewItem itm in programsPrev.Items)
                     {
                         itm.PrevImg = ContentManager.GetContentPreview(((Catalog.Model.Program)itm.Tag), ContentIconType.icon, programsPrev.ImgWidth);
