@@ -255,7 +255,8 @@ namespace TouchThemes.Tests
                 app.Tap(PublicControls.BtnBack);
                 app.Tap(app.Control("btnPrograms"));
                 ListPreview list = (ListPreview)app.Control("programsPrev");
-                Assert.True(WaitFor(() => list.Items.Count == 2 && list.Items.All(i => !i.IsWait)));
+                // An icon is shown (PrevImg) only at the list's next layout pass after loading ends.
+                Assert.True(WaitFor(() => list.Items.Count == 2 && list.Items.All(i => !i.IsWait && i.PrevImg != null)));
                 Assert.Equal(new[] { "Notes Pro", "Pocket Clock" }, list.Items.Select(i => i.Name).ToArray());
                 Assert.All(list.Items, i => Assert.NotNull(i.PrevImg));
 
